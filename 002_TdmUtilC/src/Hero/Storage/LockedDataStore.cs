@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.Security.AccessControl;
+using System.Security.Principal;
+
+namespace TdmUtilC.Hero.Storage
+{
+    internal class LockedDataStore : DataStore
+    {
+        private FileStream m_store;
+
+        public LockedDataStore()
+        {
+            bool bLock = false;
+
+            try
+            {
+                // open store, create as necessary
+
+                string path = GetRepositoryPath();
+
+                m_store = File.Open(
+                    path,
+                    FileMode.OpenOrCreate,
+                    FileAccess.ReadWrite);
+
+                if (m_store.Length > 0)
+                {
+                    // read existing data from store
+
+                    this.ReadXml(m_store);
+
+                    bLock = true;
+                }
+                else
+                {
+                    // grant full control to everyone
+
+                    NTAccount everyone = (NTAccount)new SecurityIdentifier(
+                        WellKnownSidType.WorldSid,
+                        null).Translate(typeof(NTAccount));
+
+                    FileSecurity fileSecurity = File.GetAccessControl(path);
+                    fileSecurity.AddAccessRule(new FileSystemAccessRule(
+                        everyone,
+                        FileSystemRights.FullControl,
+                        AccessControlType.Allow));
+
+                   File.SetAccessControl(path, fileSecurity);
+
+                   bLock = true;
+                }
+            }
+            finally
+            {
+                if (!bLock)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+
+        private void DisposeInternal()
+        {
+            m_store.SetLength(0);
+
+            this.WriteXml(m_store);
+
+            m_store.Close();
+
+            if (m_store != null)
+            {
+                ((IDisposable)m_store).Dispose();
+            }
+        }
+
+        public static string GetRepositoryPath()
+        {
+            return Path.Combine(
+                Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+                "Example Vendor\\Trusted Drive\\Repository.xml");
+        }
+
+        protected override void Dispose(bool bDisposeManagedResources)
+        {
+            if (bDisposeManagedResources)
+            {
+                try
+                {
+                    DisposeInternal();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+            {
+                base.Dispose(false);
+            }
+        }
+    }
+}

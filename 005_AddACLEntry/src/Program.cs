@@ -1,0 +1,43 @@
+using System;
+using System.Reflection;
+using System.Runtime.InteropServices; // Import the namespace
+
+namespace AddACLEntry
+{
+    internal class Program
+    {
+        private static void Main(string[] args)
+        {
+            Assembly dllAssembly = Assembly.LoadWithPartialName("sw_licensing_1, Version=1.*, Culture=neutral");
+            if(dllAssembly != null)
+            {                         
+                RegistrationServices regAssembly = new RegistrationServices();
+                bool retValue = regAssembly.RegisterAssembly(dllAssembly, AssemblyRegistrationFlags.SetCodeBase);
+                object dllObject;
+
+                // get the type of what we want to activate
+                Type license = dllAssembly.GetType("WAVE_LICENSING.WaveLicenseWrapper");
+                
+                try
+                {
+                    //We create an instance of the DLL object
+                    dllObject = Activator.CreateInstance(license);
+                    if (dllObject == null)
+                    {
+                        return;
+                    }
+                    
+                    //invoking the method from the DLL
+                    MethodInfo methodInfo_target = license.GetMethod("WL_LicenseInitiateSettings");
+                    if( methodInfo_target != null)
+                    {
+                        methodInfo_target.Invoke(dllObject, null);
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+    }
+}
