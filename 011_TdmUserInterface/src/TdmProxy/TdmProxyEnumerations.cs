@@ -15,7 +15,8 @@ namespace TdmProxy
     {
         PWD_SCHEME_ASCII = 0,
         PWD_SCHEME_DELL_SCANCODE,
-        PWD_SCHEME_BIOS2_SCANCODE
+        PWD_SCHEME_BIOS2_SCANCODE,
+        PWD_SCHEME_TORRITIX_SCANCODE = PWD_SCHEME_DELL_SCANCODE
     }
 
     /// <summary>
@@ -24,6 +25,7 @@ namespace TdmProxy
     public enum DriveReturnCode
     {
         OK = 0,
+        SUCCESS = OK,
         // TD errors
         PasswordRestriction = 1325,  //PasswordRestriction
         ERROR_WRONG_PASSWORD = 1323, //Security Auth: Bad Password
@@ -63,6 +65,14 @@ namespace TdmProxy
         UserNotFound = 1346,
         DomainNotFound = 1347,
     };
+
+    /// <summary>
+    /// The service's return values, as TDrive compares them.
+    /// </summary>
+    public static class DRIVE_MANAGER_RETURN_CODE
+    {
+        public const uint SUCCESS = 0;
+    }
 
     /// <summary>
     /// Explicit values 0 to 2.

@@ -120,6 +120,79 @@ namespace TdmUtil
     }
 
     /**
+     * A PjsonString is an immutable string, printed quoted with its escapes.
+     */
+    public class PjsonString : PjsonImmutable
+    {
+        private string source;
+
+        public PjsonString(string s)
+        {
+            source = s;
+        }
+
+        public override string getString()
+        {
+            return source;
+        }
+
+        public override string ToString()
+        {
+            return PjsonHelper.enquote(source);
+        }
+
+        /**
+         * Make a PjsonString from a PjsonTokener positioned at a quoted string.
+         *
+         * @return The string, or null if the next value is not quoted.
+         * @throws PjsonException If the string is not closed or an escape is cut short.
+         */
+        public static PjsonString parse(PjsonTokener x)
+        {
+            if (x.nextClean() != '"')
+            {
+                x.back();
+                return null;
+            }
+            StringBuilder sb = new StringBuilder();
+            for (char c = x.next(); c != '"'; c = x.next())
+            {
+                if (c == '\0' || c == '\n' || c == '\r')
+                    throw new PjsonException("Unterminated string");
+                if (c == '\\')
+                {
+                    c = x.next();
+                    switch (c)
+                    {
+                        case 'b': c = '\b'; break;
+                        case 't': c = '\t'; break;
+                        case 'n': c = '\n'; break;
+                        case 'f': c = '\f'; break;
+                        case 'r': c = '\r'; break;
+                        case 'u':
+                            string hex = "";
+                            for (int i = 0; i < 4; i++)
+                                hex += x.next();
+                            try
+                            {
+                                c = (char)Convert.ToInt32(hex, 16);
+                            }
+                            catch (Exception)
+                            {
+                                throw new PjsonException("Illegal escape \\u" + hex);
+                            }
+                            break;
+                        case '\0':
+                            throw new PjsonException("Unterminated string");
+                    }
+                }
+                sb.Append(c);
+            }
+            return new PjsonString(sb.ToString());
+        }
+    }
+
+    /**
      * A PjsonBool is an immutable that represents a boolean, true or false.
      */
     public class PjsonBool : PjsonImmutable

@@ -18,6 +18,7 @@ namespace TdmUtilC.Hero.Storage
                 // open store, create as necessary
 
                 string path = GetRepositoryPath();
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
 
                 m_store = File.Open(
                     path,
@@ -40,13 +41,20 @@ namespace TdmUtilC.Hero.Storage
                         WellKnownSidType.WorldSid,
                         null).Translate(typeof(NTAccount));
 
-                    FileSecurity fileSecurity = File.GetAccessControl(path);
-                    fileSecurity.AddAccessRule(new FileSystemAccessRule(
-                        everyone,
-                        FileSystemRights.FullControl,
-                        AccessControlType.Allow));
+                    try
+                    {
+                        FileSecurity fileSecurity = File.GetAccessControl(path);
+                        fileSecurity.AddAccessRule(new FileSystemAccessRule(
+                            everyone,
+                            FileSystemRights.FullControl,
+                            AccessControlType.Allow));
 
-                   File.SetAccessControl(path, fileSecurity);
+                       File.SetAccessControl(path, fileSecurity);
+                    }
+                    catch (PlatformNotSupportedException)
+                    {
+                        // no file ACLs on this platform (Mono): the file keeps the permissions it was created with
+                    }
 
                    bLock = true;
                 }
