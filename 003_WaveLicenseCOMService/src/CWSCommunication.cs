@@ -46,6 +46,12 @@ namespace WaveLicenseCOMService
             }
 
             WaveLicenseWrapper.LogEvent("In RequireOneLicense(), exit...");
+
+            if (!bRes || activateRes != 0)
+            {
+                fail_reason = String.IsNullOrEmpty(szErrorMsg) ? default_fail_reason : szErrorMsg;
+                return false;
+            }
              
             return true;
         }

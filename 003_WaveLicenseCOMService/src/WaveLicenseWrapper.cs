@@ -62,6 +62,7 @@ namespace WaveLicenseCOMService
                 // if an error happens in initialization no need to go further
                 if (iRetCode != LicenseSettings.SUCCESS)
                 {
+                    ErrorString = m_LicenseSettings.sErrorString;
                     return iRetCode;
                 }
 

@@ -8,7 +8,7 @@ namespace AddACLEntry
     {
         private static void Main(string[] args)
         {
-            Assembly dllAssembly = Assembly.LoadWithPartialName("sw_licensing_1, Version=1.*, Culture=neutral");
+            Assembly dllAssembly = Assembly.LoadWithPartialName("sw_licensing_1, Culture=neutral");
             if(dllAssembly != null)
             {                         
                 RegistrationServices regAssembly = new RegistrationServices();

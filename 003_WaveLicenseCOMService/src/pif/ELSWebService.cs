@@ -129,6 +129,8 @@ namespace WaveLicenseCOMService.pif
 		}
 	}
 
+	public delegate void ActivateFeatureCompletedEventHandler(object sender, ActivateFeatureCompletedEventArgs e);
+
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "2.0.50727.3053")]
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]

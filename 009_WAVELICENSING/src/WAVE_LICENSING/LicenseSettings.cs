@@ -223,9 +223,11 @@ namespace WAVE_LICENSING
         {
             try
             {
-                FileStream LS_FileStream = new FileStream(LS_Xmlpath, FileMode.Open, FileAccess.ReadWrite);
-                System.Security.AccessControl.FileSecurity access = LS_FileStream.GetAccessControl();
-                LS_FileStream.Close();
+                System.Security.AccessControl.FileSecurity access;
+                using (FileStream LS_FileStream = new FileStream(LS_Xmlpath, FileMode.Open, FileAccess.ReadWrite))
+                {
+                    access = LS_FileStream.GetAccessControl();
+                }
 
                 try
                 {

@@ -43,4 +43,12 @@ namespace Wave.LicenseManager.ekms_tester {
     /// <remarks/>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "2.0.50727.42")]
     public delegate void ActivateLicenseCompletedEventHandler(object sender, ActivateLicenseCompletedEventArgs e);
+    
+    /// <remarks/>
+    public class ActivateLicenseCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+        
+        internal ActivateLicenseCompletedEventArgs(System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+        }
+    }
 }
