@@ -87,7 +87,7 @@ namespace Licensing.Tests
 		public void VerifyLicenseRefusesALicenseOfAnotherMachine()
 		{
 			Assert.Equal(WAVE_LICENSING.LicenseSettings.ERR_VERIFY, new WAVE_LICENSING.LicenseSettings().VerifyLicense("ProductA",
-				"<License FeatureID=\"ProductA\" SID=\"S-1-5-21-1-2-3\"><X509Certificate>AA==</X509Certificate></License>"));
+				"<License FeatureID=\"ProductA\" SID=\"S-1-5-21-1-2-3\" />"));
 		}
 
 		[Fact]
