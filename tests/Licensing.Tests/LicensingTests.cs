@@ -43,6 +43,7 @@ namespace Licensing.Tests
 			string log = LogSince(WaveLicenseCOMService.WaveLicenseWrapper.LogFile, () => rc = wrapper.WL_LicenseFlow("FeatureA", true, true, out error));
 			Assert.Equal(-1, rc);
 			Assert.Contains("Can not get the macine ID", error);
+			Assert.Contains("identity [NAME] : " + Environment.MachineName + ".", log);
 			Assert.Contains("Failed to obtain computer IDs", log);
 		}
 
