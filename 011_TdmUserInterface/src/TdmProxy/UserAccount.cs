@@ -263,6 +263,10 @@ namespace TdmProxy
                         return DriveReturnCode.DomainNotFound;
                     }
                 }
+                catch (UriFormatException)
+                {
+                    // Mono's directory has no WinNT provider: the user is not found there either
+                }
 
                 wt.info("TDMPROXY::UserAccount::makeSidValid() -- user not found");
                 return DriveReturnCode.UserNotFound;
