@@ -1534,9 +1534,9 @@ namespace TdmUserInterface
 
             this.Enabled = true;
 
-            if (ssoCheckBox.Checked && !WavePolicyHelper.IsSecureLogonEnabled())
+            if (ssoCheckBox.Checked && !new LoginPolicySupport.LoginPolicies().SecureLoginEnabled())
             {
-                privilege = WavePolicyHelper.CheckUserPrivilege();
+                privilege = JScriptTunnel.IsCurrentUserAnAdmin();
                 if (!privilege)
                 {
                     CustomErrorMessage.ShowErr(Resource.strSSOPrivilege, Resource.strApplication);
@@ -1547,7 +1547,7 @@ namespace TdmUserInterface
                 dres = CustomErrorMessage.ShowErr(this, strSSOTurnOn, Resource.strApplication, MessageBoxButtons.YesNo);
                 if (dres == DialogResult.Yes)
                 {
-                    WavePolicyHelper.TurnSecureLogonOn();
+                    new LoginPolicySupport.LoginPolicies().EnableSecureLogin();
                     CustomErrorMessage.ShowErr(Resource.strRestartReq, Resource.TitleWarning);
                 }
             }

@@ -4,6 +4,7 @@ namespace TdmUserInterface
 	public enum PasswordLength
 	{
 		DellScanCode = 8,
+		TorritixScanCode = DellScanCode,
 		TrustedDrive = 32,
 		Windows = 127
 	};

@@ -72,5 +72,10 @@ namespace TdmUserInterface
             this.Text = Resource.strApplication;
             erasingLabel.Text = Resource.strMessageDriveErase;
         }
+
+        public ErasingPopupForm(string message) : this()
+        {
+            erasingLabel.Text = message;
+        }
     }
 }

@@ -5,10 +5,8 @@ using System.Runtime.InteropServices;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
-using TdmWidgets;
 using TdmProxy;
 using Tdm.Utils;
-using Tdm.Api;
 using System.Management;
 
 

@@ -106,7 +106,7 @@ namespace TdmUserInterface
                     signature = signature.Replace(' ', '_');
                     foreach (String url in allCacheDriveSignatures)
                     {
-                        if (url.IndexOf(signature) == 0)
+                        if (url.IndexOf(signature, StringComparison.OrdinalIgnoreCase) == 0)
                         {
                             listTTDriveCache.Add(new TDriveCache(url, mo["DeviceID"].ToString()));
                             break;

@@ -2,7 +2,6 @@ using System;
 using System.Security;
 using System.Text;
 using System.Windows.Forms;
-using TdmEvent;
 using TdmProxy;
 using Tdm.Utils;
 

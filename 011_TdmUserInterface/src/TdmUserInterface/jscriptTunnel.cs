@@ -347,7 +347,7 @@ namespace TdmUserInterface {
 										MessageBox.Show(Resource.strErrorPBMHDDPwdSet, Resource.strApplication);
 										canContinue = false;
 									} else if (TdmSetupProvider.isBiosSystemPasswordSet()) {
-										if (DialogResult.Yes != MessageBox.Show(Resource.strWarningDellPbm, Resource.strApplication, MessageBoxButtons.YesNo)) {
+										if (DialogResult.Yes != MessageBox.Show(Resource.strWarningTorritixPbm, Resource.strApplication, MessageBoxButtons.YesNo)) {
 											canContinue = false;
 										}
 									}
