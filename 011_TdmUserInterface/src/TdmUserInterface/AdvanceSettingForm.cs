@@ -665,7 +665,7 @@ namespace TdmUserInterface
                 // call the function by control thread
                 //
                 UpdateUsersDelegate invoked = this.UpdateUsers;
-                Invoke(invoked);
+                driveUsersListView.Invoke(invoked);
                 return;
             }
 
@@ -1348,14 +1348,13 @@ namespace TdmUserInterface
         }
 
         /// <summary>
-        /// Checks the two-letter prefix of the current culture name. Codes da, de, en, es, fr, it,
-        /// nl, no, pl, pt and sv count as Latin. For example "pt-BR" gives "pt", which is Latin. A
-        /// culture name shorter than 2 characters, such as the invariant culture's empty name,
-        /// makes Substring throw.
+        /// Checks the two-letter prefix of the current culture's language code. Codes da, de, en,
+        /// es, fr, it, nl, no, pl, pt and sv count as Latin. For example "pt-BR" gives "pt", which
+        /// is Latin; the invariant culture gives "iv", which is not.
         /// </summary>
         protected virtual bool isLatin()
         {
-            string locale = CultureInfo.CurrentCulture.Name.ToLower();
+            string locale = CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToLower();
 
             string shouldBeCommonLanguageLatinCode = locale.Substring(0, 2);
 
