@@ -11,7 +11,6 @@ namespace TdmUserInterface
 	/// </summary>
 	public class DriveInfo : UserControl
 	{
-		private System.ComponentModel.IContainer components = null;
 		private System.Windows.Forms.Label serialLabel;
 		private System.Windows.Forms.Label serialValueLabel;
 		private System.Windows.Forms.Label modelLabel;
@@ -76,15 +75,6 @@ namespace TdmUserInterface
 				return;
 			}
 			if (InputChanged != null) InputChanged(this, e);
-		}
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing && (components != null))
-			{
-				components.Dispose();
-			}
-			base.Dispose(disposing);
 		}
 
 		private void InitializeComponent()

@@ -9,7 +9,6 @@ namespace TdmUserInterface
 	/// </summary>
 	public class EraseWarning1 : Form
 	{
-		private System.ComponentModel.IContainer components = null;
 		private System.Windows.Forms.Label label1;
 		private System.Windows.Forms.Button cancelButton;
 		private System.Windows.Forms.Button proceedButton;
@@ -17,15 +16,6 @@ namespace TdmUserInterface
 		public EraseWarning1()
 		{
 			InitializeComponent();
-		}
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing && (components != null))
-			{
-				components.Dispose();
-			}
-			base.Dispose(disposing);
 		}
 
 		private void InitializeComponent()

@@ -10,7 +10,6 @@ namespace TdmUserInterface
 	public class ResetUserForm : NiceOutputForm
 	{
 		private string password;
-		private System.ComponentModel.IContainer components = null;
 		private System.Windows.Forms.Label label1;
 		private System.Windows.Forms.Button okButton;
 		private LabelOutputBoard labelOutputBoard1;
@@ -65,15 +64,6 @@ namespace TdmUserInterface
 		private void ResetUserForm_FormClosed(object sender, FormClosedEventArgs e)
 		{
 			NonLocalizedTextBoxHelper.AllowLocale();
-		}
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing && (components != null))
-			{
-				components.Dispose();
-			}
-			base.Dispose(disposing);
 		}
 
 		private void InitializeComponent()

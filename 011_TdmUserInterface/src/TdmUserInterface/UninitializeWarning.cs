@@ -9,7 +9,6 @@ namespace TdmUserInterface
 	/// </summary>
 	public class UninitializeWarning : Form
 	{
-		private System.ComponentModel.IContainer components = null;
 		private System.Windows.Forms.PictureBox pictureBox1;
 		private System.Windows.Forms.Label label1;
 		private System.Windows.Forms.Button yesButton;
@@ -23,15 +22,6 @@ namespace TdmUserInterface
 			this.label1.Text = Resource.strWarningUninstallWithInitializedDrive;
 			this.yesButton.Text = Resource.strYes;
 			this.noButton.Text = Resource.strNo;
-		}
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing && (components != null))
-			{
-				components.Dispose();
-			}
-			base.Dispose(disposing);
 		}
 
 		private void InitializeComponent()

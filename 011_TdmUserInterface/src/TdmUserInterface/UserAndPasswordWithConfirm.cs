@@ -10,7 +10,6 @@ namespace TdmUserInterface
 	/// </summary>
 	public class UserAndPasswordWithConfirm : UserAndPassword
 	{
-		private System.ComponentModel.IContainer components = null;
 		internal System.Windows.Forms.TableLayoutPanel tableLayoutPanel2;
 		private System.Windows.Forms.Label confirmLabel;
 		private NonLocalizedTextBox confirmTxt;
@@ -66,15 +65,6 @@ namespace TdmUserInterface
 		private void confirmTxt_Leave(System.Object sender, System.EventArgs e)
 		{
 			NonLocalizedTextBoxHelper.AllowLocale();
-		}
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing && (components != null))
-			{
-				components.Dispose();
-			}
-			base.Dispose(disposing);
 		}
 
 		private void InitializeComponent()

@@ -16,7 +16,6 @@ namespace TdmUserInterface
 	/// </summary>
 	public class Wizard_Init : NiceOutputForm
 	{
-		private System.ComponentModel.IContainer components = null;
 		private System.Windows.Forms.Label captionLabel;
 		private System.Windows.Forms.Panel stepPanel;
 		private System.Windows.Forms.Button skipButton;
@@ -119,15 +118,6 @@ namespace TdmUserInterface
 		private void Wizard_Init_FormClosed(object sender, FormClosedEventArgs e)
 		{
 			NonLocalizedTextBoxHelper.AllowLocale();
-		}
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing && (components != null))
-			{
-				components.Dispose();
-			}
-			base.Dispose(disposing);
 		}
 
 		private void InitializeComponent()

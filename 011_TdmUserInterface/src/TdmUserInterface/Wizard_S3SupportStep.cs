@@ -10,7 +10,6 @@ namespace TdmUserInterface
 	/// </summary>
 	public class Wizard_S3SupportStep : Wizard_Step
 	{
-		private System.ComponentModel.IContainer components = null;
 		private System.Windows.Forms.Label label1;
 		private System.Windows.Forms.CheckBox s3CheckBox;
 		private System.Windows.Forms.Label s3StatusLabel;
@@ -39,15 +38,6 @@ namespace TdmUserInterface
 			else
 				s3StatusLabel.Text = Resource.strMessageStandbySleepNotAllowed + " " + Resource.strMessageHibernationSelected + " " + Resource.strMessageHibernationRequired2;
 			invokeInputChange(sender, e);
-		}
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing && (components != null))
-			{
-				components.Dispose();
-			}
-			base.Dispose(disposing);
 		}
 
 		private void InitializeComponent()
