@@ -21,7 +21,7 @@ namespace TdmUserInterface
 			param.minDigitChar = 1;
 			param.maxDigitChar = 3;
 			param.minUpperCaseChar = 2;
-			param.maxUpperCaseChar = 4;
+			param.maxUpperCaseChar = 8;
 			param.maxNonAlaphaNumericChar = 1;
 			param.maxInstance = 4;
 			param.allowedNonAlphaNumericChars = "";
