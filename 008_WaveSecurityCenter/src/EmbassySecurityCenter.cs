@@ -122,7 +122,7 @@ namespace Wave.SecurityCenter
 				m_AssemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
 				//strip off the file name
 		
-				m_AssemblyPath = m_AssemblyPath.Remove(m_AssemblyPath.LastIndexOf(@"\"));
+				m_AssemblyPath = Path.GetDirectoryName(m_AssemblyPath);
 			}
 
             //Begin SSO Modification
@@ -142,15 +142,14 @@ namespace Wave.SecurityCenter
 		public EmbassySecurityCenter (string pluginid)
 		{
             _PrintEnter("EmbassySecurityCenter".ToCharArray(), "x".ToCharArray());
-			// m_AssemblyPath is static and is set once per process. Remove at the last backslash
-			// strips the file name, e.g. "C:\App\ESC.exe" becomes "C:\App". A path without a
-			// backslash makes LastIndexOf return -1, and Remove then throws.
+			// m_AssemblyPath is static and is set once per process, e.g. "C:\App\ESC.exe" becomes
+			// "C:\App".
 			if (m_AssemblyPath == null)
 			{
 				m_AssemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
 				//strip off the file name
 
-				m_AssemblyPath = m_AssemblyPath.Remove(m_AssemblyPath.LastIndexOf(@"\"));
+				m_AssemblyPath = Path.GetDirectoryName(m_AssemblyPath);
 			}
 			
 			// LocRM has to exist before InitializeComponent, which hands it to the
@@ -575,7 +574,7 @@ namespace Wave.SecurityCenter
 					{
 						m_AssemblyPath = theCurrentAssembly.Location;
 						//strip off the file name
-						m_AssemblyPath = m_AssemblyPath.Remove(m_AssemblyPath.LastIndexOf(@"\"));
+						m_AssemblyPath = Path.GetDirectoryName(m_AssemblyPath);
 					}
     				// Turns off the InvalidOperationException normally raised when a control is
     				// used from a thread that did not create it. The browser control is handed to
@@ -698,7 +697,7 @@ namespace Wave.SecurityCenter
 
                 if (System.IO.File.Exists(UnzippedFilePath))
                 {
-                    AuthSupportUnZipPlugin(UnzippedFilePath.ToCharArray(), ESC_PLUGIN_OUTPUT_FOLDER.ToCharArray());
+                    AuthSupportUnZipPlugin((UnzippedFilePath + "\0").ToCharArray(), (ESC_PLUGIN_OUTPUT_FOLDER + "\0").ToCharArray());
                 }
 
                 //SSO End Modificiation
@@ -723,7 +722,7 @@ namespace Wave.SecurityCenter
 
                     UnzippedFilePath = ESC_PLUGIN_INPUT_FOLDER + pluginname.Substring(pluginname.LastIndexOf(@"\")) + ".cab";
 
-                    AuthSupportUnZipPlugin(UnzippedFilePath.ToCharArray(), ESC_PLUGIN_OUTPUT_FOLDER.ToCharArray());
+                    AuthSupportUnZipPlugin((UnzippedFilePath + "\0").ToCharArray(), (ESC_PLUGIN_OUTPUT_FOLDER + "\0").ToCharArray());
 
                     SelectedHtmlTab.IsUnzipped = true;
                     SelectedHtmlTab.Navigate(SelectedHtmlTab.Url, true);

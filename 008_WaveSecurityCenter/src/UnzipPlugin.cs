@@ -61,7 +61,7 @@ namespace Wave.SecurityCenter
 						// The return code of the native unzip is ignored, so the page is marked
 						// unzipped even when extraction failed, and it is not retried on a later
 						// call.
-						AuthSupportUnZipPlugin(strCabPath.ToCharArray(),m_outputLocation.ToCharArray());
+						AuthSupportUnZipPlugin((strCabPath + "\0").ToCharArray(),(m_outputLocation + "\0").ToCharArray());
 						tabPages.IsUnzipped = true;
 					}
 				}
