@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace Wave.UserInterface
@@ -15,6 +16,9 @@ namespace Wave.UserInterface
 	{
 		private static readonly string PortFile = Path.Combine(Path.GetTempPath(),
 			typeof(SingleApplication).Assembly.GetName().Name + "." + Environment.UserName + ".port");
+
+		[DllImport("Wavx_ESC_Logging.dll", EntryPoint = "_Print")]
+		public static extern void _Print(char[] function, char[] formatstring);
 
 		private static TcpListener s_listener;
 		private static Form s_form;
@@ -94,6 +98,7 @@ namespace Wave.UserInterface
 
 		private static void BringForward()
 		{
+			_Print("BringForward".ToCharArray(), s_form.Text.ToCharArray());
 			if (s_form.WindowState == FormWindowState.Minimized)
 			{
 				s_form.WindowState = FormWindowState.Normal;

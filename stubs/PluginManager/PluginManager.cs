@@ -63,7 +63,7 @@ namespace Wave.EmbassySecurityCenter
 			Type type = FindLoadedProgId(progId);
 			if (type == null)
 			{
-				foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+				foreach (string file in Directory.GetFiles(Path.GetDirectoryName(typeof(PluginManager).Assembly.Location), "*.dll"))
 				{
 					try
 					{
