@@ -20,7 +20,6 @@ namespace Wave.UserInterface.Controls
 		{
 			m_plugin = plugin;
 			m_url = PluginsFolder + @"\" + plugin.FileName + @"\" + plugin.StartPage;
-			this.Text = plugin.Identifier;
 		}
 
 		public Plugin Plugin
