@@ -662,10 +662,11 @@ namespace TdmUserInterface
             if (driveUsersListView.InvokeRequired == true)
             {
                 //
-                // call the function by control thread
+                // call the function by control thread, unless the dialog has closed meanwhile
                 //
                 UpdateUsersDelegate invoked = this.UpdateUsers;
-                driveUsersListView.Invoke(invoked);
+                if (driveUsersListView.IsHandleCreated)
+                    driveUsersListView.Invoke(invoked);
                 return;
             }
 

@@ -374,7 +374,7 @@ namespace TdmUserInterface {
 					} catch (Exception ex) {
 						__trace.info("TDMUI::JScriptTunnel::initializeDrive - ERROR - Exception " + ex.Message);
 					}
-
+					mut.ReleaseMutex();
 					return "";
 				}
 			}
