@@ -6,6 +6,7 @@ using System.Collections;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using Wavx_PluginManagerLib;
 
 namespace Wave.EmbassySecurityCenter
 {
@@ -39,13 +40,12 @@ namespace Wave.EmbassySecurityCenter
 		/// </summary>
 		public int IsPluginToBeExcluded(ref object plugin)
 		{
-			object info = m_infos[GetProperty(plugin, "Identifier")];
+			IPluginInfo info = m_infos[GetProperty(plugin, "Identifier")] as IPluginInfo;
 			if (info == null)
 			{
 				return 0;
 			}
-			object hide = info.GetType().InvokeMember("HidePlugin", BindingFlags.InvokeMethod, null, info, null);
-			return (bool)hide ? 1 : 0;
+			return info.HidePlugin() ? 1 : 0;
 		}
 
 		private static object GetProperty(object plugin, string name)

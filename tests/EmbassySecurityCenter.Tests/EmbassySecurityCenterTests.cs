@@ -207,7 +207,7 @@ namespace EmbassySecurityCenter.Tests
 		}
 
 		[Fact]
-		public void PluginExcludedInTheRegistryHasNoTab()
+		public void PluginExcludedInTheRegistryOrHiddenByItsInfoClassHasNoTab()
 		{
 			Registry.LocalMachine.CreateSubKey(plugins + @"\Exclusions\trusted drive manager").Close();
 			BrowserTabControl tabs;
@@ -218,6 +218,22 @@ namespace EmbassySecurityCenter.Tests
 			}
 			finally
 			{
+				Close(form);
+			}
+			// With no drive, the drive plugin's CPluginInfo hides it
+			Registry.LocalMachine.DeleteSubKeyTree(plugins + @"\Exclusions");
+			string state = Path.Combine(temp, "wmi-state.xml");
+			File.WriteAllText(state, "<WmiState />");
+			Environment.SetEnvironmentVariable("WMI_STATE_FILE", state);
+			TdmProxy.TDrive.RefreshAll();
+			try
+			{
+				form = Open(null, out tabs);
+				Assert.Equal(new List<string> { "Home Pages Plugin" }, Identifiers(tabs));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("WMI_STATE_FILE", null);
 				Close(form);
 			}
 		}
