@@ -1,4 +1,4 @@
-namespace TrustedPlatformManager
+namespace Interop.TrustedPlatformManager
 {
   using System;
   using System.Threading;
@@ -445,7 +445,7 @@ namespace TrustedPlatformManager
   [ComImport]
   [TypeLibType((short)2)]
   [ClassInterface((short)0)]
-  [ComSourceInterfaces("TrustedPlatformManager.IPlatformManagerEvents\0\0")]
+  [ComSourceInterfaces("Interop.TrustedPlatformManager.IPlatformManagerEvents\0\0")]
   public class CPlatformManagerClass : IPlatformManager, CPlatformManager, IPlatformManagerEvents_Event
   {
     [DispId(7)]
@@ -472,6 +472,8 @@ namespace TrustedPlatformManager
     [MethodImpl(MethodImplOptions.InternalCall)]
     [return: MarshalAs(UnmanagedType.Struct)]
     public virtual extern object ReadPCR([In][MarshalAs(UnmanagedType.Struct)] object pcrs);
+
+    public virtual extern event IPlatformManagerEvents_OwnershipTakenEventHandler OwnershipTaken;
   }
 
   [Guid("03F81CBA-B1F4-436D-938F-40589EE00A2A")]
@@ -480,6 +482,30 @@ namespace TrustedPlatformManager
   [ClassInterface((short)0)]
   public class CPlatformManagerExClass : IPlatformManagerEx, CPlatformManagerEx
   {
+    [DispId(1)]
+    public virtual extern bool Enabled
+    {
+      [MethodImpl(MethodImplOptions.InternalCall)]
+      [DispId(1)]
+      get;
+    }
+
+    [DispId(2)]
+    public virtual extern bool Activated
+    {
+      [MethodImpl(MethodImplOptions.InternalCall)]
+      [DispId(2)]
+      get;
+    }
+
+    [DispId(3)]
+    public virtual extern bool Owned
+    {
+      [MethodImpl(MethodImplOptions.InternalCall)]
+      [DispId(3)]
+      get;
+    }
+
     [DispId(9)]
     [MethodImpl(MethodImplOptions.InternalCall)]
     public virtual extern int TakeTpmOwnership();
