@@ -18,6 +18,7 @@ namespace EmbassySecurityCenter.Tests
 	{
 		const string APPNAME = "EMBASSY Security Center";
 		const string plugins = @"SOFTWARE\Wave Systems Corp.\EMBASSY Security Center\Plugins";
+		const string settings = @"SOFTWARE\Wave Systems Corp.\EMBASSY Security Center";
 		static readonly string bin = Path.GetDirectoryName(typeof(Wave.SecurityCenter.EmbassySecurityCenter).Assembly.Location);
 		static readonly string userPlugins = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
 			"Contoso Ltd", "EMBASSY Security Center", "plugins");
@@ -27,6 +28,7 @@ namespace EmbassySecurityCenter.Tests
 		public EmbassySecurityCenterTests()
 		{
 			Directory.CreateDirectory(temp);
+			Environment.SetEnvironmentVariable("TPM_STATE_FILE", Path.Combine(temp, "tpm-state"));
 			Control.CheckForIllegalCrossThreadCalls = false;
 			// The samples' descriptors, as their installer writes them
 			Describe("HomePages.scp", "Home Pages Plugin", "1.0", 1, "");
@@ -39,6 +41,30 @@ namespace EmbassySecurityCenter.Tests
 			foreach (string cab in extraCabs)
 				File.Delete(cab);
 			Directory.Delete(temp, true);
+			Environment.SetEnvironmentVariable("TPM_STATE_FILE", null);
+		}
+
+		// The TPM stand-in's state, e.g. "Enabled=1 Activated=1 Owned=0 AuthLockOut=0"
+		void Tpm(string state)
+		{
+			File.WriteAllText(Environment.GetEnvironmentVariable("TPM_STATE_FILE"), state.Replace(' ', '\n'));
+		}
+
+		static StatusIndicator StatusBar(Form form)
+		{
+			foreach (Control control in form.Controls)
+				if (control is StatusIndicator)
+					return (StatusIndicator)control;
+			return null;
+		}
+
+		// The status bar's panels: each one's text, and "[icon]" where it shows an icon.
+		static List<string> Panels(StatusBar bar)
+		{
+			List<string> panels = new List<string>();
+			foreach (StatusBarPanel panel in bar.Panels)
+				panels.Add(panel.Text + (panel.Icon != null ? "[icon]" : ""));
+			return panels;
 		}
 
 		static void Describe(string file, string identifier, string version, int order, string infoProgId)
@@ -362,6 +388,98 @@ namespace EmbassySecurityCenter.Tests
 			Assert.Contains("BringForward: " + APPNAME, File.ReadAllText(log));
 			// The second start ends before the licence check
 			Assert.False(File.Exists(secondLog) && File.ReadAllText(secondLog).Contains("AuthSupportAccess"));
+		}
+
+		[Fact]
+		public void StatusBarShowsTheTpmStateWithIconsAndToolTip()
+		{
+			BrowserTabControl tabs;
+			Tpm("Enabled=1 Activated=1 Owned=1 AuthLockOut=0");
+			Wave.SecurityCenter.EmbassySecurityCenter form = Open(null, out tabs);
+			try
+			{
+				Assert.Equal(new List<string> { "Security chip:", "[icon]", "Enabled", "[icon]", "Owned", "[icon]" }, Panels(StatusBar(form)));
+				Assert.Equal("The state of the computer's security chip (TPM)", StatusBar(form).Panels[1].ToolTipText);
+			}
+			finally
+			{
+				Close(form);
+			}
+			// Locked out, only the lock is shown
+			Tpm("Enabled=1 Activated=1 Owned=1 AuthLockOut=1");
+			form = Open(null, out tabs);
+			try
+			{
+				Assert.Equal(new List<string> { "Security chip:", "[icon]", "Locked", "[icon]" }, Panels(StatusBar(form)));
+				Assert.StartsWith("The security chip is locked", StatusBar(form).Panels[1].ToolTipText);
+			}
+			finally
+			{
+				Close(form);
+			}
+		}
+
+		[Fact]
+		public void UpdateTpmStateMessageShowsTheChangedState()
+		{
+			BrowserTabControl tabs;
+			Tpm("Enabled=1 Activated=0 Owned=0 AuthLockOut=0");
+			Wave.SecurityCenter.EmbassySecurityCenter form = Open(null, out tabs);
+			try
+			{
+				Assert.Equal(new List<string> { "Security chip:", "[icon]", "Disabled", "[icon]", "Not owned", "[icon]" }, Panels(StatusBar(form)));
+				Tpm("Enabled=1 Activated=1 Owned=1 AuthLockOut=0");
+				((HtmlTabPage)tabs.SelectedTab).SendMessage("UpdateTPMState");
+				Assert.Equal(new List<string> { "Security chip:", "[icon]", "Enabled", "[icon]", "Owned", "[icon]" }, Panels(StatusBar(form)));
+			}
+			finally
+			{
+				Close(form);
+			}
+		}
+
+		[Fact]
+		public void StatusBarRefreshesAtTheIntervalSetInTheRegistry()
+		{
+			BrowserTabControl tabs;
+			Tpm("Enabled=1 Activated=1 Owned=1 AuthLockOut=0");
+			using (RegistryKey key = Registry.LocalMachine.CreateSubKey(settings))
+				key.SetValue("Statusbar Refresh", 100);
+			Wave.SecurityCenter.EmbassySecurityCenter form = Open(null, out tabs);
+			StatusIndicator bar = StatusBar(form);
+			try
+			{
+				Tpm("Enabled=1 Activated=1 Owned=1 AuthLockOut=1");
+				WaitFor(() => Panels(bar).Contains("Locked"));
+			}
+			finally
+			{
+				// The window leaves its controls to the process's end: stop the timer
+				bar.Dispose();
+				Close(form);
+				using (RegistryKey key = Registry.LocalMachine.CreateSubKey(settings))
+					key.DeleteValue("Statusbar Refresh");
+			}
+		}
+
+		[Fact]
+		public void PlatformManagerIsSelectedWithoutHomePagesWhileTheTpmIsNotOwned()
+		{
+			Registry.LocalMachine.DeleteSubKeyTree(plugins + @"\HomePages.scp");
+			extraCabs.Add(Path.Combine(bin, "plugins", "PlatformManager.scp.cab"));
+			File.Copy(Path.Combine(bin, "plugins", "HomePages.scp.cab"), extraCabs[0], true);
+			Describe("PlatformManager.scp", APPNAME, "1.0", 3, "");
+			BrowserTabControl tabs;
+			Tpm("Enabled=1 Activated=1 Owned=0 AuthLockOut=0");
+			Wave.SecurityCenter.EmbassySecurityCenter form = Open(null, out tabs);
+			try
+			{
+				Assert.Equal(APPNAME, tabs.SelectedTab.Plugin.Identifier);
+			}
+			finally
+			{
+				Close(form);
+			}
 		}
 	}
 }
