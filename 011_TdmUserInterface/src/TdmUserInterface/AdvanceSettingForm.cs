@@ -665,7 +665,7 @@ namespace TdmUserInterface
                 // call the function by control thread
                 //
                 UpdateUsersDelegate invoked = this.UpdateUsers;
-                Invoke(invoked);
+                driveUsersListView.Invoke(invoked);
                 return;
             }
 
@@ -1348,14 +1348,13 @@ namespace TdmUserInterface
         }
 
         /// <summary>
-        /// Checks the two-letter prefix of the current culture name. Codes da, de, en, es, fr, it,
-        /// nl, no, pl, pt and sv count as Latin. For example "pt-BR" gives "pt", which is Latin. A
-        /// culture name shorter than 2 characters, such as the invariant culture's empty name,
-        /// makes Substring throw.
+        /// Checks the two-letter prefix of the current culture's language code. Codes da, de, en,
+        /// es, fr, it, nl, no, pl, pt and sv count as Latin. For example "pt-BR" gives "pt", which
+        /// is Latin; the invariant culture gives "iv", which is not.
         /// </summary>
         protected virtual bool isLatin()
         {
-            string locale = CultureInfo.CurrentCulture.Name.ToLower();
+            string locale = CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToLower();
 
             string shouldBeCommonLanguageLatinCode = locale.Substring(0, 2);
 
@@ -1534,9 +1533,9 @@ namespace TdmUserInterface
 
             this.Enabled = true;
 
-            if (ssoCheckBox.Checked && !WavePolicyHelper.IsSecureLogonEnabled())
+            if (ssoCheckBox.Checked && !new LoginPolicySupport.LoginPolicies().SecureLoginEnabled())
             {
-                privilege = WavePolicyHelper.CheckUserPrivilege();
+                privilege = JScriptTunnel.IsCurrentUserAnAdmin();
                 if (!privilege)
                 {
                     CustomErrorMessage.ShowErr(Resource.strSSOPrivilege, Resource.strApplication);
@@ -1547,7 +1546,7 @@ namespace TdmUserInterface
                 dres = CustomErrorMessage.ShowErr(this, strSSOTurnOn, Resource.strApplication, MessageBoxButtons.YesNo);
                 if (dres == DialogResult.Yes)
                 {
-                    WavePolicyHelper.TurnSecureLogonOn();
+                    new LoginPolicySupport.LoginPolicies().EnableSecureLogin();
                     CustomErrorMessage.ShowErr(Resource.strRestartReq, Resource.TitleWarning);
                 }
             }
