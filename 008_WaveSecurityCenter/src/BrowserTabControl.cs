@@ -178,6 +178,11 @@ namespace Wave.UserInterface.Controls
 			m_buttons.Controls.Add(button);
 			// Buttons docked to the top stack in the order they are added.
 			button.BringToFront();
+			// As in a tab control, the first page is selected until another one is.
+			if (m_selected == null)
+			{
+				MovePageSelection(page);
+			}
 			UpdateButtons();
 		}
 

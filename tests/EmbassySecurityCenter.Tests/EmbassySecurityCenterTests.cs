@@ -479,7 +479,7 @@ namespace EmbassySecurityCenter.Tests
 		}
 
 		[Fact]
-		public void PlatformManagerIsSelectedWithoutHomePagesWhileTheTpmIsNotOwned()
+		public void PlatformManagerIsSelectedWithoutHomePagesOnlyWhileTheTpmIsNotOwned()
 		{
 			Registry.LocalMachine.DeleteSubKeyTree(plugins + @"\HomePages.scp");
 			extraCabs.Add(Path.Combine(bin, "plugins", "PlatformManager.scp.cab"));
@@ -491,6 +491,17 @@ namespace EmbassySecurityCenter.Tests
 			try
 			{
 				Assert.Equal(APPNAME, tabs.SelectedTab.Plugin.Identifier);
+			}
+			finally
+			{
+				Close(form);
+			}
+			// Owned: the first tab stays selected
+			Tpm("Enabled=1 Activated=1 Owned=1 AuthLockOut=0");
+			form = Open(null, out tabs);
+			try
+			{
+				Assert.Equal("Trusted Drive Manager", tabs.SelectedTab.Plugin.Identifier);
 			}
 			finally
 			{
