@@ -81,7 +81,9 @@ namespace TdmProxy
     {
         NO_UPDATE = 0,
         UPDATE_PENDING = 1,
-        UNKNOWN_STATE = 2
+        UNKNOWN_STATE = 2,
+        wavePreboot = UPDATE_PENDING,
+        realPreboot = UNKNOWN_STATE
     }
 
     /// <summary>
