@@ -72,7 +72,7 @@ namespace TdmPrebootUpdate.Tests
 		// answered with OK. Returns how long Main ran.
 		TimeSpan Run(Action<Form> opened)
 		{
-			List<Form> seen = OpenForms();
+			List<Form> before = OpenForms(), seen = OpenForms();
 			Exception failure = null;
 			Timer timer = new Timer();
 			timer.Interval = 100;
@@ -101,12 +101,31 @@ namespace TdmPrebootUpdate.Tests
 					}
 				}
 			};
+			// Under Mono a loop with no main form ends on a quit posted to a hidden window of the
+			// thread that opened the display: the program's own thread when it runs alone, but here
+			// Main runs on a thread of the test runner, so that window is lent this thread's queue
+			// (which a control's handle creates, so that the timers started here fire).
+			Control own = new Control();
+			Type hwnd = typeof(Form).Assembly.GetType("System.Windows.Forms.Hwnd");
+			FieldInfo queue = hwnd.GetField("queue", BindingFlags.NonPublic | BindingFlags.Instance);
+			object display = hwnd.GetMethod("ObjectFromHandle").Invoke(null, new object[] {
+				typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("FosterParent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) });
+			object displayQueue = queue.GetValue(display);
+			queue.SetValue(display, queue.GetValue(hwnd.GetMethod("ObjectFromHandle").Invoke(null, new object[] { own.Handle })));
 			timer.Start();
 			Stopwatch watch = Stopwatch.StartNew();
-			Assembly.Load("TdmPbUpdate").GetType("TdmPrebootUpdate.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-			watch.Stop();
-			timer.Dispose();
-			foreach (Form form in OpenForms().Except(seen))
+			try
+			{
+				Assembly.Load("TdmPbUpdate").GetType("TdmPrebootUpdate.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+			}
+			finally
+			{
+				watch.Stop();
+				timer.Dispose();
+				queue.SetValue(display, displayQueue);
+				own.Dispose();
+			}
+			foreach (Form form in OpenForms().Except(before))
 				form.Close();
 			if (failure != null)
 				throw failure;
