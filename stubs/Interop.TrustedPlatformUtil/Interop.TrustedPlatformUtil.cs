@@ -16,18 +16,11 @@ namespace Interop.TrustedPlatformUtil
     void IsAuthLockOut(ref bool locked);
   }
 
-  [Guid("1A7DD7E3-D10F-478B-88F8-00BD464C66EC")]
-  [ComImport]
-  [CoClass(typeof(TpmUtilClass))]
-  public interface TpmUtil : ITpmUtil
-  {
-  }
-
   [Guid("66A352D2-BA5B-4FF5-933C-1FDC85A13A70")]
   [ComImport]
   [TypeLibType((short)2)]
   [ClassInterface((short)0)]
-  public class TpmUtilClass : ITpmUtil, TpmUtil
+  public class TpmUtilClass : ITpmUtil
   {
     [DispId(1)]
     [MethodImpl(MethodImplOptions.InternalCall)]
