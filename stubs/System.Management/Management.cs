@@ -64,11 +64,11 @@ namespace System.Management {
 	}
 
 	public class ObjectQuery {
+		internal readonly string QueryString;
+
 		public ObjectQuery(string query) {
 			QueryString = query;
 		}
-
-		public string QueryString { get; set; }
 	}
 
 	public class WqlObjectQuery : ObjectQuery {

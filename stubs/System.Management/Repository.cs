@@ -178,18 +178,18 @@ namespace System.Management {
 			} else if (name == Cimv2 + ":win32_keyboard") {
 				instances.Add(Instance(Cimv2, "Win32_Keyboard", "Layout", (string)state.Attribute("KeyboardLayout") ?? "00000409"));
 			} else if (name == Cimv2 + ":win32_operatingsystem") {
-				instances.Add(Instance(Cimv2, "Win32_OperatingSystem", "Caption", Environment.OSVersion.VersionString));
+				instances.Add(Instance(Cimv2, "Win32_OperatingSystem"));
 			} else if (name == Cimv2 + ":win32_computersystem") {
 				string domain = IPGlobalProperties.GetIPGlobalProperties().DomainName;
 				// PowerOnPasswordStatus is the BIOS's own system password: 0 disabled, 1 enabled,
 				// 2 not implemented, 3 unknown.
-				instances.Add(Instance(Cimv2, "Win32_ComputerSystem", "Name", Environment.MachineName,
+				instances.Add(Instance(Cimv2, "Win32_ComputerSystem",
 					"Domain", domain == "" || domain == "(none)" ? "WORKGROUP" : domain,
 					"PowerOnPasswordStatus", (ushort?)(uint?)state.Attribute("PowerOnPasswordStatus") ?? (ushort)0));
 			} else if (name == Cimv2 + ":win32_networkadapterconfiguration") {
 				foreach (NetworkInterface adapter in NetworkInterface.GetAllNetworkInterfaces()) {
 					if (adapter.NetworkInterfaceType != NetworkInterfaceType.Loopback) {
-						instances.Add(Instance(Cimv2, "Win32_NetworkAdapterConfiguration", "Description", adapter.Description,
+						instances.Add(Instance(Cimv2, "Win32_NetworkAdapterConfiguration",
 							"MACAddress", BitConverter.ToString(adapter.GetPhysicalAddress().GetAddressBytes()).Replace('-', ':'),
 							"IPEnabled", adapter.OperationalStatus == OperationalStatus.Up));
 					}

@@ -174,7 +174,7 @@ namespace TdmUserInterface.Tests
 				Message(DialogResult.Yes));
 
 			Assert.False(Drive("SED0A1B2C3").Initialized);
-			Assert.Empty(Drive("SED0A1B2C3").DriveLayout.Where(letter => letter != ""));
+			Assert.DoesNotContain(Drive("SED0A1B2C3").DriveLayout, letter => letter != "");
 			Assert.False(Drive("SED9Z8Y7X6").Initialized);
 			Assert.Equal(new[] { "D" }, Drive("SED9Z8Y7X6").DriveLayout);
 		}

@@ -10,7 +10,7 @@ namespace IniHandler
 	/// </summary>
 	public class IniFile
 	{
-		public string path;
+		private string path;
 
 		public IniFile(string INIPath)
 		{

@@ -12,7 +12,6 @@ namespace TdmUserInterface
 		private string password;
 		private System.Windows.Forms.Label label1;
 		private System.Windows.Forms.Button okButton;
-		private LabelOutputBoard labelOutputBoard1;
 		private UserAndPasswordWithConfirm userAndPasswordWithConfirm1;
 
 		public ResetUserForm(TdmProxy.UserAccount user)
@@ -71,7 +70,6 @@ namespace TdmUserInterface
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ResetUserForm));
 			this.label1 = new System.Windows.Forms.Label();
 			this.okButton = new System.Windows.Forms.Button();
-			this.labelOutputBoard1 = new TdmUserInterface.LabelOutputBoard();
 			this.userAndPasswordWithConfirm1 = new TdmUserInterface.UserAndPasswordWithConfirm();
 			this.SuspendLayout();
 			// 
@@ -86,11 +84,6 @@ namespace TdmUserInterface
 			this.okButton.Name = "okButton";
 			this.okButton.UseVisualStyleBackColor = true;
 			this.okButton.Click += new System.EventHandler(this.okButton_Click);
-			// 
-			// labelOutputBoard1
-			// 
-			resources.ApplyResources(this.labelOutputBoard1, "labelOutputBoard1");
-			this.labelOutputBoard1.Name = "labelOutputBoard1";
 			// 
 			// userAndPasswordWithConfirm1
 			// 
@@ -107,7 +100,6 @@ namespace TdmUserInterface
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.BackColor = System.Drawing.SystemColors.Window;
 			this.Controls.Add(this.userAndPasswordWithConfirm1);
-			this.Controls.Add(this.labelOutputBoard1);
 			this.Controls.Add(this.okButton);
 			this.Controls.Add(this.label1);
 			this.Name = "ResetUserForm";
