@@ -41,10 +41,12 @@ namespace TdmUtilC
 
         public static DataStore.TrustedDriveGroupRow byt(DataStore.TrustedDriveGroupDataTable table, string key)
         {
-            DataStore.TrustedDriveGroupRow group = table.FindByKey(key);
+            DataStore.TrustedDriveGroupRow group = (DataStore.TrustedDriveGroupRow)table.Rows.Find(key);
             if (group == null)
             {
-                group = table.AddTrustedDriveGroupRow(key);
+                group = (DataStore.TrustedDriveGroupRow)table.NewRow();
+                group.Key = key;
+                table.Rows.Add(group);
             }
             return group;
         }

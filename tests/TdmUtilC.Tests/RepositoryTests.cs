@@ -34,7 +34,7 @@ namespace TdmUtilC.Tests
 			Assert.Equal(new byte[] { 9 }, rows[0].RecoveryBlob);
 			Assert.Equal("Model A", rows[0].ModelName);
 			Assert.Equal(rows[0].GroupKey, Rows(store, serial + "B").Single().GroupKey);
-			Assert.NotNull(((DataStore.TrustedDriveGroupDataTable)store.Tables["TrustedDriveGroup"]).FindByKey(rows[0].GroupKey));
+			Assert.NotNull(store.Tables["TrustedDriveGroup"].Rows.Find(rows[0].GroupKey));
 			Assert.Equal(Environment.OSVersion.Version.ToString(), store.Tables["OperatingSystem"].Rows[0]["Version"]);
 
 			Repository.StoreSuperParameters(new DriveDescription("Model A", serial, new byte[] { 5 }));

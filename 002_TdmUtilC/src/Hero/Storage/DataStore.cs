@@ -24,19 +24,6 @@ namespace TdmUtilC.Hero.Storage
                 this.PrimaryKey = new DataColumn[] { key };
             }
 
-            public TrustedDriveGroupRow FindByKey(string key)
-            {
-                return (TrustedDriveGroupRow)this.Rows.Find(key);
-            }
-
-            public TrustedDriveGroupRow AddTrustedDriveGroupRow(string key)
-            {
-                TrustedDriveGroupRow row = (TrustedDriveGroupRow)this.NewRow();
-                row.Key = key;
-                this.Rows.Add(row);
-                return row;
-            }
-
             protected override DataRow NewRowFromBuilder(DataRowBuilder builder)
             {
                 return new TrustedDriveGroupRow(builder);
