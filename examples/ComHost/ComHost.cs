@@ -40,14 +40,8 @@ namespace ComHost
 			object[] values = new object[parameters.Length];
 			int next = 2;
 			for (int i = 0; i < parameters.Length; i++)
-			{
-				Type parameterType = parameters[i].ParameterType;
-				if (parameterType.IsByRef)
-					parameterType = parameterType.GetElementType();
 				if (!parameters[i].IsOut)
-					values[i] = parameterType.IsEnum ? Enum.Parse(parameterType, args[next++])
-						: Convert.ChangeType(args[next++], parameterType, CultureInfo.InvariantCulture);
-			}
+					values[i] = Convert.ChangeType(args[next++], parameters[i].ParameterType, CultureInfo.InvariantCulture);
 
 			object result;
 			try
@@ -62,7 +56,7 @@ namespace ComHost
 			if (method.ReturnType != typeof(void))
 				Console.WriteLine(result);
 			for (int i = 0; i < parameters.Length; i++)
-				if (parameters[i].ParameterType.IsByRef)
+				if (parameters[i].IsOut)
 					Console.WriteLine(parameters[i].Name + " = " + values[i]);
 			return 0;
 		}
