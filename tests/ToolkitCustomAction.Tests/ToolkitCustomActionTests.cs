@@ -63,14 +63,6 @@ namespace ToolkitCustomAction.Tests
 		}
 
 		[Fact]
-		public void OptionsSplitAtTheFirstEqualsSign()
-		{
-			string log;
-			Run(out log, "commit", "/TARGETDIR=x", "-LibPath=a=b=c", "/ForceUninstall=false");
-			Assert.Contains("/<LibPath> = <a=b=c>", log);
-		}
-
-		[Fact]
 		public void OnlyForceUninstallTrueRunsTheUninstallSteps()
 		{
 			string dir = EmptyDir();
@@ -88,7 +80,8 @@ namespace ToolkitCustomAction.Tests
 		public void CommitEndsAtTheConfigurationRegistration()
 		{
 			string log;
-			Assert.Equal(-1, Run(out log, "COMMIT", "/TARGETDIR=x", "/LibPath=y", "/ForceUninstall=false"));
+			Assert.Equal(-1, Run(out log, "COMMIT", "/TARGETDIR=x", "-LibPath=a=b=c", "/ForceUninstall=false"));
+			Assert.Contains("/<LibPath> = <a=b=c>", log);
 			Assert.Contains("Enter ArchiverLibraryInstaller.Commit()", log);
 			Assert.Contains("failed to register Configuration.dll component", log);
 		}
