@@ -116,24 +116,38 @@ namespace TdmUserInterface.Tests
 			string failure = null;
 			DateTime since = DateTime.Now;
 			HashSet<Form> busy = new HashSet<Form>();
+			// Answers are posted through a control of their own, whose window no dialog recreates
+			using (Control poster = new Control())
 			using (Timer timer = new Timer())
 			{
+				poster.CreateControl();
 				timer.Interval = 50;
 				timer.Tick += delegate
 				{
 					Form top = Top();
-					// The job's own code may pump messages while it runs; the user answers only
-					// the dialog it waits on.
-					if (top == null || busy.Contains(top) || new StackTrace().GetFrames().Any(frame => frame.GetMethod().Name == "DoEvents"))
+					if (top == null)
 					{
 						return;
 					}
-					if (failure == null && next < answers.Length && answers[next].Expects(top))
+					if (failure != null || (DateTime.Now - since).TotalSeconds > 60)
+					{
+						failure = failure ?? (next < answers.Length ? "waited for " + answers[next].Name + " over " : "no answer for ") + top.GetType().Name + " " + top.Text;
+						top.DialogResult = DialogResult.Cancel;
+						top.Close();
+						return;
+					}
+					// The job's own code may pump messages while it runs; the user answers only
+					// the dialog it waits on.
+					if (busy.Contains(top) || new StackTrace().GetFrames().Any(frame => frame.GetMethod().Name == "DoEvents"))
+					{
+						return;
+					}
+					if (next < answers.Length && answers[next].Expects(top))
 					{
 						Answer answer = answers[next++];
 						since = DateTime.Now;
 						busy.Add(top);
-						top.BeginInvoke((Action)delegate
+						poster.BeginInvoke((Action)delegate
 						{
 							try
 							{
@@ -148,12 +162,6 @@ namespace TdmUserInterface.Tests
 								busy.Remove(top);
 							}
 						});
-					}
-					else if (failure != null || (DateTime.Now - since).TotalSeconds > 60)
-					{
-						failure = failure ?? (next < answers.Length ? "waited for " + answers[next].Name + " over " : "no answer for ") + top.GetType().Name + " " + top.Text;
-						top.DialogResult = DialogResult.Cancel;
-						top.Close();
 					}
 				};
 				timer.Start();
