@@ -104,11 +104,9 @@ namespace TdmUserInterface.Tests
 				Message(DialogResult.OK),
 				Browse(backup),
 				Message(DialogResult.OK),
-				On<AdvanceSettingForm>(form =>
-				{
-					Assert.Equal(new[] { "alice", "root" }, Find<ListView>(form, "driveUsersListView").Items.Cast<ListViewItem>().Select(item => item.Text));
-					Press(form, "doneButton");
-				}));
+				// The list is filled by a thread of its own: done once it shows the drive's users
+				On<AdvanceSettingForm>(form => Find<ListView>(form, "driveUsersListView").Items.Cast<ListViewItem>().Select(item => item.Text).SequenceEqual(new[] { "alice", "root" }),
+					form => Press(form, "doneButton")));
 
 			TDrive drive = Drive("SED0A1B2C3");
 			Assert.Equal(new[] { "alice" }, Users(drive, AcccountType.User));
