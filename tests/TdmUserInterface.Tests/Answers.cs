@@ -58,7 +58,7 @@ namespace TdmUserInterface.Tests
 				Expects = form => form.GetType() == messageBox,
 				Act = form =>
 				{
-					Messages.Add((string)messageBox.GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
+					Messages.Add(Describe(form));
 					form.DialogResult = press;
 				}
 			};
@@ -103,11 +103,20 @@ namespace TdmUserInterface.Tests
 			Press(form, button);
 		}
 
+		// A message box's text, for a failure's report
+		static string Describe(Form form)
+		{
+			return form.GetType() == messageBox ? (string)messageBox.GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form) : "";
+		}
+
 		// The modal form the user works in: the last one shown and enabled, past the wait window
-		// that NiceOutputForm shows while it is disabled.
+		// that NiceOutputForm shows while it is disabled. Mono shows a form before its Load
+		// handlers have run; the user sees it once they have.
+		static readonly FieldInfo loaded = typeof(Form).GetField("is_loaded", BindingFlags.NonPublic | BindingFlags.Instance);
+
 		static Form Top()
 		{
-			return Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Visible && form.Enabled && !(form is ErasingPopupForm));
+			return Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Visible && form.Enabled && (bool)loaded.GetValue(form) && !(form is ErasingPopupForm));
 		}
 
 		protected void Run(Action job, params Answer[] answers)
@@ -124,16 +133,21 @@ namespace TdmUserInterface.Tests
 				timer.Interval = 50;
 				timer.Tick += delegate
 				{
+					// A job that failed or stopped is ended by closing its forms, the last first, disabled or not
+					if (failure != null || (DateTime.Now - since).TotalSeconds > 60)
+					{
+						Form last = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Visible);
+						if (last != null)
+						{
+							failure = failure ?? (next < answers.Length ? "waited for " + answers[next].Name + " over " : "no answer for ") + last.GetType().Name + " " + last.Text + " " + Describe(last);
+							last.DialogResult = DialogResult.Cancel;
+							last.Close();
+						}
+						return;
+					}
 					Form top = Top();
 					if (top == null)
 					{
-						return;
-					}
-					if (failure != null || (DateTime.Now - since).TotalSeconds > 60)
-					{
-						failure = failure ?? (next < answers.Length ? "waited for " + answers[next].Name + " over " : "no answer for ") + top.GetType().Name + " " + top.Text;
-						top.DialogResult = DialogResult.Cancel;
-						top.Close();
 						return;
 					}
 					// The job's own code may pump messages while it runs; the user answers only
@@ -167,7 +181,7 @@ namespace TdmUserInterface.Tests
 				timer.Start();
 				job();
 			}
-			Assert.Null(failure);
+			Assert.True(failure == null, failure);
 			Assert.Equal(answers.Length, next);
 		}
 	}
