@@ -705,11 +705,8 @@ namespace Wave.SecurityCenter
                 //Begin SSO Modification 08/03/2007
                 // ESC SSO chnages to avoid CSC plugin refreshing automatically
                 
-                Wave.UserInterface.Controls.HtmlTabPage SelectedHtmlTab = (Wave.UserInterface.Controls.HtmlTabPage)browser.SelectedTab;
+                Wave.UserInterface.Controls.HtmlTabPage SelectedHtmlTab = browser.SelectedTab as Wave.UserInterface.Controls.HtmlTabPage;
 
-                // The cast just above is a direct cast, so a selected ControlTabPage throws
-                // InvalidCastException. That lands in the catch below, and the background
-                // extraction is never started. Null here only means no tab is selected.
                 if (null != SelectedHtmlTab)
                 {
                     String Url = SelectedHtmlTab.Url;
@@ -1013,11 +1010,10 @@ namespace Wave.SecurityCenter
 		// Determine if the form has pages that have been changed but not saved
 		private bool ChangedWithoutSaving()
 		{
-			// foreach casts each tab page to HtmlTabPage, so a ControlTabPage throws
-			// InvalidCastException while the form is closing.
-			foreach (Wave.UserInterface.Controls.HtmlTabPage page in browser.TabPages)
+			foreach (Wave.UserInterface.Controls.BrowserTabPage tab in browser.TabPages)
 			{
-				if (page._dirty)
+				Wave.UserInterface.Controls.HtmlTabPage page = tab as Wave.UserInterface.Controls.HtmlTabPage;
+				if (page != null && page._dirty)
 				{
 					return true;
 				}

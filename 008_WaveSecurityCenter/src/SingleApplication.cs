@@ -104,6 +104,7 @@ namespace Wave.UserInterface
 				s_form.WindowState = FormWindowState.Normal;
 			}
 			s_form.Activate();
+			s_form.BringToFront();
 		}
 	}
 }

@@ -21,7 +21,7 @@ namespace Wave.SecurityCenter
 			SplashForm.FormBorderStyle = FormBorderStyle.None;
 			SplashForm.StartPosition = FormStartPosition.CenterScreen;
 			SplashForm.ShowInTaskbar = false;
-			string image = BrandedResourcePath + @"\MySplash.bmp";
+			string image = Path.Combine(BrandedResourcePath, "MySplash.bmp");
 			if (File.Exists(image))
 			{
 				SplashForm.BackgroundImage = Image.FromFile(image);

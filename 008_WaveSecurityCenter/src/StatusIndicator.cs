@@ -347,15 +347,16 @@ namespace Wave.SecurityCenter
 
 			// get status information of TPM
 			GetTpmStatus();
-			// Unlike the constructor, this path does not retry the query and does not change the
-			// title tooltip, so the locked tooltip set at start stays after unlock.
+			// Unlike the constructor, this path does not retry the query.
 			if (m_nLocked == 1)
 			{
+				m_panelTitleIcon.ToolTipText = rm.GetString("resstrTPMSecurityChipLockedToolTip");
 				Panels.Add(m_panelLocked);
 				Panels.Add(m_panelLockedStatus);
 			}
 			else
 			{
+				m_panelTitleIcon.ToolTipText = rm.GetString("resstrTPMSecurityChipStatusToolTip");
 				switch (m_nEnabled)
 				{
 					case -1:

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -123,6 +126,12 @@ namespace EmbassySecurityCenter.Tests
 		// Closes the window, answering each of its questions; returns how many were asked.
 		static int CloseAnswering(Form form, string answer)
 		{
+			return Answering(answer, form.Close);
+		}
+
+		// Does the action, answering each of the window's questions or messages; returns how many.
+		static int Answering(string answer, Action action)
+		{
 			int asked = 0;
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 			timer.Interval = 100;
@@ -138,7 +147,7 @@ namespace EmbassySecurityCenter.Tests
 							}
 			};
 			timer.Start();
-			form.Close();
+			action();
 			timer.Dispose();
 			return asked;
 		}
@@ -148,6 +157,44 @@ namespace EmbassySecurityCenter.Tests
 			Form[] forms = new Form[Application.OpenForms.Count];
 			((System.Collections.ICollection)Application.OpenForms).CopyTo(forms, 0);
 			return forms;
+		}
+
+		[DllImport("libX11")]
+		static extern IntPtr XOpenDisplay(IntPtr name);
+		[DllImport("libX11")]
+		static extern int XCloseDisplay(IntPtr display);
+		[DllImport("libX11")]
+		static extern int XQueryTree(IntPtr display, IntPtr window, out IntPtr root, out IntPtr parent, out IntPtr children, out int count);
+		[DllImport("libX11")]
+		static extern int XFree(IntPtr data);
+
+		// The place of a form's X window among the screen's windows, from the bottom.
+		static int Stacking(Form form)
+		{
+			IntPtr display = XOpenDisplay(IntPtr.Zero);
+			try
+			{
+				IntPtr window = form.Handle, root, parent, children;
+				int count;
+				while (true)
+				{
+					XQueryTree(display, window, out root, out parent, out children, out count);
+					XFree(children);
+					if (parent == root)
+						break;
+					window = parent;
+				}
+				XQueryTree(display, root, out root, out parent, out children, out count);
+				int place = 0;
+				while (place < count && Marshal.ReadIntPtr(children, place * IntPtr.Size) != window)
+					place++;
+				XFree(children);
+				return place;
+			}
+			finally
+			{
+				XCloseDisplay(display);
+			}
 		}
 
 		int Start(string log, string viewer, string args)
@@ -225,6 +272,33 @@ namespace EmbassySecurityCenter.Tests
 			try
 			{
 				Assert.Equal("Trusted Drive Manager", tabs.SelectedTab.Plugin.Identifier);
+			}
+			finally
+			{
+				Close(form);
+			}
+		}
+
+		[Fact]
+		public void ControlPluginSelectedAtStartLetsTheOthersExtractAndTheWindowClose()
+		{
+			extraCabs.Add(Path.Combine(bin, "plugins", "Calendar.scp.cab"));
+			File.Copy(Path.Combine(bin, "plugins", "HomePages.scp.cab"), extraCabs[0], true);
+			Describe("Calendar.scp", "Calendar", "1.0", 3, "");
+			using (RegistryKey key = Registry.LocalMachine.CreateSubKey(plugins + @"\Calendar.scp"))
+			{
+				key.SetValue("Container", "Control");
+				key.SetValue("StartPage", typeof(MonthCalendar).AssemblyQualifiedName);
+			}
+			BrowserTabControl tabs = null;
+			Wave.SecurityCenter.EmbassySecurityCenter form = null;
+			Assert.Equal(0, Answering("OK", () => form = Open("Calendar", out tabs)));
+			try
+			{
+				Assert.IsType<ControlTabPage>(tabs.SelectedTab);
+				WaitFor(() => tabs.FindPageByIdentifier("Home Pages Plugin").IsUnzipped);
+				form.Close();
+				Assert.True(form.IsDisposed);
 			}
 			finally
 			{
@@ -365,17 +439,25 @@ namespace EmbassySecurityCenter.Tests
 			string secondLog = Path.Combine(temp, "second.log");
 			Environment.SetEnvironmentVariable("ESC_LOG_FILE", log);
 			Assert.True(SingleApplication.Run());
-			SplashScreen.BrandedResourcePath = bin;
+			// A branded splash beside the program
+			using (Bitmap splash = new Bitmap(40, 30))
+				splash.Save(Path.Combine(temp, "MySplash.bmp"), ImageFormat.Bmp);
+			SplashScreen.BrandedResourcePath = temp;
 			SplashScreen.ShowSplashScreen();
+			Assert.Equal(new Size(40, 30), SplashScreen.SplashForm.ClientSize);
 			Wave.SecurityCenter.EmbassySecurityCenter form = new Wave.SecurityCenter.EmbassySecurityCenter();
 			SplashScreen.SplashForm.Owner = form;
+			// Another window in front of the security center's
+			Form cover = new Form();
 			Process second = null;
+			bool raised = false;
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 			timer.Interval = 200;
 			timer.Tick += delegate
 			{
 				if (second == null)
 				{
+					cover.Show();
 					ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "EmbassySecurityCenter.exe") + "\"");
 					start.UseShellExecute = false;
 					start.EnvironmentVariables["ESC_LOG_FILE"] = secondLog;
@@ -385,6 +467,7 @@ namespace EmbassySecurityCenter.Tests
 					|| second.StartTime < DateTime.Now.AddSeconds(-60))
 				{
 					timer.Stop();
+					raised = Stacking(form) > Stacking(cover);
 					form.Close();
 				}
 			};
@@ -395,6 +478,7 @@ namespace EmbassySecurityCenter.Tests
 			}
 			finally
 			{
+				cover.Dispose();
 				form.RemovePlugins();
 				SingleApplication.Exit();
 				Environment.SetEnvironmentVariable("ESC_LOG_FILE", null);
@@ -402,6 +486,7 @@ namespace EmbassySecurityCenter.Tests
 			Assert.True(second.HasExited);
 			Assert.Equal(0, second.ExitCode);
 			Assert.Contains("BringForward: " + APPNAME, File.ReadAllText(log));
+			Assert.True(raised);
 			// The second start ends before the licence check
 			Assert.False(File.Exists(secondLog) && File.ReadAllText(secondLog).Contains("AuthSupportAccess"));
 		}
@@ -447,6 +532,13 @@ namespace EmbassySecurityCenter.Tests
 				Tpm("Enabled=1 Activated=1 Owned=1 AuthLockOut=0");
 				((HtmlTabPage)tabs.SelectedTab).SendMessage("UpdateTPMState");
 				Assert.Equal(new List<string> { "Security chip:", "[icon]", "Enabled", "[icon]", "Owned", "[icon]" }, Panels(StatusBar(form)));
+				// The title icon's tooltip follows the lock
+				Tpm("Enabled=1 Activated=1 Owned=1 AuthLockOut=1");
+				((HtmlTabPage)tabs.SelectedTab).SendMessage("UpdateTPMState");
+				Assert.StartsWith("The security chip is locked", StatusBar(form).Panels[1].ToolTipText);
+				Tpm("Enabled=1 Activated=1 Owned=1 AuthLockOut=0");
+				((HtmlTabPage)tabs.SelectedTab).SendMessage("UpdateTPMState");
+				Assert.Equal("The state of the computer's security chip (TPM)", StatusBar(form).Panels[1].ToolTipText);
 			}
 			finally
 			{
