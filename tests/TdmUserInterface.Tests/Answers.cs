@@ -109,14 +109,15 @@ namespace TdmUserInterface.Tests
 			return form.GetType() == messageBox ? (string)messageBox.GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form) : "";
 		}
 
-		// The modal form the user works in: the last one shown and enabled, past the wait window
-		// that NiceOutputForm shows while it is disabled. Mono shows a form before its Load
-		// handlers have run; the user sees it once they have.
+		// The modal form the user works in: the last one shown and enabled, none while a wait
+		// window is up. Mono shows a form before its Load handlers have run; the user sees it
+		// once they have.
 		static readonly FieldInfo loaded = typeof(Form).GetField("is_loaded", BindingFlags.NonPublic | BindingFlags.Instance);
 
 		static Form Top()
 		{
-			return Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Visible && form.Enabled && (bool)loaded.GetValue(form) && !(form is ErasingPopupForm));
+			Form[] shown = Application.OpenForms.Cast<Form>().Where(form => form.Visible).ToArray();
+			return shown.Any(form => form is ErasingPopupForm) ? null : shown.LastOrDefault(form => form.Enabled && (bool)loaded.GetValue(form));
 		}
 
 		protected void Run(Action job, params Answer[] answers)

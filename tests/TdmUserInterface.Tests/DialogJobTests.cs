@@ -278,6 +278,24 @@ namespace TdmUserInterface.Tests
 			Registry.ClassesRoot.DeleteSubKeyTree(@"CLSID\{5E656A7A-6072-4b09-9417-A278BD2C1432}");
 		}
 
+		// A wait window covers no message box, and none stays once its dialog is enabled again.
+		[Fact]
+		public void WaitWindowLeavesMessageBoxesAndDialogsFree()
+		{
+			State(s => { });
+			Run(() => new JScriptTunnel().manageDrive("SED0A1B2C3"),
+				Login("Admin#0"),
+				Message(DialogResult.OK),
+				Login("Admin#2024"),
+				On<AdvanceSettingForm>(form => Press(form, "addUserButton")),
+				On<AddUserForm>(form => { Fill(form, "userTextBox", "bob", "passwordTxt", "Bob#1", "confirmTxt", "Bob#2"); Press(form, "addButton"); }),
+				Message(DialogResult.OK),
+				On<AddUserForm>(form => form.Close()),
+				On<AdvanceSettingForm>(form => Press(form, "doneButton")));
+			Assert.Equal(new[] { Text("strErrorInvalidPwd"), Text("strErrorPwdNoMatch") }, Messages);
+			Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), form => form is ErasingPopupForm);
+		}
+
 		// An empty user field keeps Next off; passwords that don't match their confirmation, and a
 		// wrong administrator password, get their messages; neither drive changes.
 		[Fact]

@@ -4,7 +4,7 @@ namespace TdmUserInterface
 {
 	/// <summary>
 	/// The drive manager's message boxes, and its wait window: ShowWait shows a top-most window
-	/// with the text until DoneWait closes it.
+	/// with the text until DoneWait closes it, or until a modal dialog's message loop goes idle.
 	/// </summary>
 	public class CustomErrorMessage
 	{
@@ -31,10 +31,20 @@ namespace TdmUserInterface
 			waitForm = new ErasingPopupForm(text);
 			waitForm.Show();
 			waitForm.Refresh();
+			// The work waited for holds the thread; a message loop that goes idle meanwhile is a
+			// modal dialog's or message box's (Mono disables the other forms for one), which the
+			// wait window must not cover.
+			Application.Idle += DoneWaitOnIdle;
+		}
+
+		private static void DoneWaitOnIdle(object sender, System.EventArgs e)
+		{
+			DoneWait();
 		}
 
 		public static void DoneWait()
 		{
+			Application.Idle -= DoneWaitOnIdle;
 			if (waitForm != null)
 			{
 				waitForm.Close();
