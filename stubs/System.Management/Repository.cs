@@ -202,9 +202,10 @@ namespace System.Management {
 
 		/// <summary>
 		/// Writes what TDriveCache reads, under the signature it builds from Win32_DiskDrive's
-		/// Name and Model.
+		/// Name and Model; the key itself stays, empty, where there is no drive.
 		/// </summary>
 		private static void WriteCache(XElement state) {
+			Registry.LocalMachine.CreateSubKey(CacheKey.TrimEnd('\\')).Close();
 			foreach (XElement drive in state.Elements("Drive")) {
 				string model = Text(drive, "Model").Replace(" ATA Device", "");
 				string signature = (Text(drive, "DeviceId") + (model.Length > 20 ? model.Substring(0, 20) : model)).Replace('\\', '_').Replace(' ', '_');

@@ -168,7 +168,9 @@ namespace TdmPrebootUpdate.Tests
 			List<Form> opened = new List<Form>();
 			State(drive => { });
 			Run(opened.Add);
-			State(drive => drive.Remove());
+			// A new machine, where the drive service has cached no drive
+			Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\NordaRel\Trusted Drive Manager\Cache\PhysicalDrive");
+			State(drive => drive.Parent.Elements("Drive").Remove());
 			Run(opened.Add);
 			Assert.Empty(opened);
 			Assert.Empty(messages);
