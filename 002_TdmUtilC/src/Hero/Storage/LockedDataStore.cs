@@ -35,17 +35,25 @@ namespace TdmUtilC.Hero.Storage
                 }
                 else
                 {
-                    // grant full control to everyone
+                    // grant full control to administrators and the system alone
 
-                    NTAccount everyone = (NTAccount)new SecurityIdentifier(
-                        WellKnownSidType.WorldSid,
-                        null).Translate(typeof(NTAccount));
+                    SecurityIdentifier administrators = new SecurityIdentifier(
+                        WellKnownSidType.BuiltinAdministratorsSid,
+                        null);
+                    SecurityIdentifier system = new SecurityIdentifier(
+                        WellKnownSidType.LocalSystemSid,
+                        null);
 
                     try
                     {
                         FileSecurity fileSecurity = File.GetAccessControl(path);
+                        fileSecurity.SetAccessRuleProtection(true, false);
                         fileSecurity.AddAccessRule(new FileSystemAccessRule(
-                            everyone,
+                            administrators,
+                            FileSystemRights.FullControl,
+                            AccessControlType.Allow));
+                        fileSecurity.AddAccessRule(new FileSystemAccessRule(
+                            system,
                             FileSystemRights.FullControl,
                             AccessControlType.Allow));
 
@@ -63,6 +71,11 @@ namespace TdmUtilC.Hero.Storage
             {
                 if (!bLock)
                 {
+                    if (m_store != null)
+                    {
+                        m_store.Close();
+                    }
+
                     base.Dispose(true);
                 }
             }
