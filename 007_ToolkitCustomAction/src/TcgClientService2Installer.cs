@@ -115,6 +115,7 @@ namespace ToolkitCustomAction
                     {
                         Log.Warn("Unable to open key Error: " + objException.Message);
                     }
+                    obKey.Close();
 
                     Log.Info("old registration has been removed");
 

@@ -67,10 +67,8 @@ namespace ToolkitCustomAction
 				}
 				
 				// Only the exact lowercase text "true" turns on forced removal; "/ForceUninstall"
-				// with no value is stored as "1" and does not count. If the option is absent
-				// entirely, ToString on null throws and the catch block returns
-				// E_InvalidParameter.
-				if (Options["ForceUninstall"].ToString() == "true")
+				// with no value is stored as "1" and does not count, nor does an absent option.
+				if ((Options["ForceUninstall"] != null) && (Options["ForceUninstall"].ToString() == "true"))
 				{
 					Global.Initialize(true, Options["TARGETDIR"].ToString(), Options["LibPath"].ToString());
 				}

@@ -70,6 +70,7 @@ namespace ToolkitCustomAction.Tests
 			Assert.Equal(0, Run(out log, "Uninstall", "/TARGETDIR=" + dir, "/LibPath=" + dir, "/ForceUninstall"));
 			Assert.Contains("/<ForceUninstall>", log);
 			Assert.DoesNotContain("ERROR", log);
+			Assert.Equal(0, Run(out log, "uninstall", "/TARGETDIR=" + dir, "/LibPath=" + dir));
 			Assert.Equal(-1, Run(out log, "Uninstall", "/TARGETDIR=" + dir, "/LibPath=" + dir, "/ForceUninstall=true"));
 			Assert.Contains("error while uninstalling TcgClientService2", log);
 			Assert.Equal(0, Run(out log, "rollback", "/TARGETDIR=" + dir, "/LibPath=" + dir, "/ForceUninstall=false"));
