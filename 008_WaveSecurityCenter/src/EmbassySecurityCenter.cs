@@ -719,9 +719,8 @@ namespace Wave.SecurityCenter
 
                     UnzippedFilePath = ESC_PLUGIN_INPUT_FOLDER + pluginname.Substring(pluginname.LastIndexOf(@"\")) + ".cab";
 
-                    AuthSupportUnZipPlugin((UnzippedFilePath + "\0").ToCharArray(), (ESC_PLUGIN_OUTPUT_FOLDER + "\0").ToCharArray());
-
-                    SelectedHtmlTab.IsUnzipped = true;
+                    if (AuthSupportUnZipPlugin((UnzippedFilePath + "\0").ToCharArray(), (ESC_PLUGIN_OUTPUT_FOLDER + "\0").ToCharArray()) != -1)
+                        SelectedHtmlTab.IsUnzipped = true;
                     SelectedHtmlTab.Navigate(SelectedHtmlTab.Url, true);
                 }
 
@@ -919,10 +918,10 @@ namespace Wave.SecurityCenter
 						// Strips ".cab", so "Foo.scp.cab" gives "Foo.scp"; files not named
 						// "*.scp.cab" are skipped. The Plugin gets the full path without ".cab". A
 						// failing file shows its message, and the loop moves on.
-						string filename = fi.Name.Remove(fi.Name.LastIndexOf(".cab"));
+						string filename = fi.Name.Remove(fi.Name.LastIndexOf(".cab", StringComparison.OrdinalIgnoreCase));
                         if(filename.EndsWith(".scp"))
                         {
-						string finalInstallPath = fi.FullName.Remove(fi.FullName.LastIndexOf(".cab"));
+						string finalInstallPath = fi.FullName.Remove(fi.FullName.LastIndexOf(".cab", StringComparison.OrdinalIgnoreCase));
 						Wave.UserInterface.Controls.Plugin plugin = new Wave.UserInterface.Controls.Plugin(finalInstallPath, filename);
 						m_plugins.Add(plugin);
                }

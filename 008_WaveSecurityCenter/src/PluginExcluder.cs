@@ -28,6 +28,7 @@ namespace Wave.SecurityCenter
 				if( pluginKey != null )
 				{
 					_exclusions = pluginKey.GetSubKeyNames();
+					pluginKey.Close();
 				}
 			}
 			catch 

@@ -58,11 +58,9 @@ namespace Wave.SecurityCenter
 						// no backslash, Substring(-1) throws and ends the whole loop through the
 						// catch.
 						strCabPath = m_inputLocation + strURL.Substring((strURL.LastIndexOf("\\")))+".cab";
-						// The return code of the native unzip is ignored, so the page is marked
-						// unzipped even when extraction failed, and it is not retried on a later
-						// call.
-						AuthSupportUnZipPlugin((strCabPath + "\0").ToCharArray(),(m_outputLocation + "\0").ToCharArray());
-						tabPages.IsUnzipped = true;
+						// A page is marked unzipped only when the native unzip succeeded.
+						if (AuthSupportUnZipPlugin((strCabPath + "\0").ToCharArray(),(m_outputLocation + "\0").ToCharArray()) != -1)
+							tabPages.IsUnzipped = true;
 					}
 				}
 			}

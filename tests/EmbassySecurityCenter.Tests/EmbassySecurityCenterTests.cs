@@ -341,6 +341,10 @@ namespace EmbassySecurityCenter.Tests
 		[Fact]
 		public void PagesAreExtractedIntoTheUsersFolderAndRemovedAtExit()
 		{
+			// A damaged cabinet, first in the tabs' order
+			extraCabs.Add(Path.Combine(bin, "plugins", "Damaged.scp.cab"));
+			File.WriteAllText(extraCabs[0], "not a cabinet");
+			Describe("Damaged.scp", "Damaged", "1.0", 0, "");
 			BrowserTabControl tabs;
 			Wave.SecurityCenter.EmbassySecurityCenter form = Open(null, out tabs);
 			try
@@ -352,6 +356,7 @@ namespace EmbassySecurityCenter.Tests
 				// The other pages in the background
 				WaitFor(() => tabs.FindPageByIdentifier("Trusted Drive Manager").IsUnzipped);
 				Assert.True(File.Exists(Path.Combine(userPlugins, "TrustedDrive.scp", "index.htm")));
+				Assert.False(tabs.FindPageByIdentifier("Damaged").IsUnzipped);
 			}
 			finally
 			{
