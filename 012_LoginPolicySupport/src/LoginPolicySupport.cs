@@ -68,6 +68,7 @@ namespace LoginPolicySupport
                         bSSO = true;
                     else
                         bSSO = false;
+                    HKLM_SSO.Close();
                 }
             }
             catch
@@ -88,9 +89,9 @@ namespace LoginPolicySupport
                     if (CADPolicyKey != null)
                     {
                         // Values are compared through ToString, so a stored "1" matches whether it
-                        // was written as a string or as a number. Anything other than "1" is
-                        // cached as 0.
-                        string val = CADPolicyKey.GetValue("DisableCAD").ToString();
+                        // was written as a string or as a number. Anything other than "1", or no
+                        // value, is cached as 0.
+                        string val = CADPolicyKey.GetValue("DisableCAD", 0).ToString();
                         if(val == "1")
                             DisableCAD = 1;
                         else
@@ -129,7 +130,7 @@ namespace LoginPolicySupport
                 Microsoft.Win32.RegistryKey CADCacheKey1 = HKLM_Base2.OpenSubKey(sCADCache, true);
                 if (CADCacheKey1 != null)
                 {
-                    UInt64 CADVal;
+                    Int32 CADVal;
                     // When no cached value exists, for example on a second call, ToString throws
                     // and the catch only logs. This makes repeated calls harmless.
                     string val = CADCacheKey1.GetValue("DisableCAD").ToString();

@@ -52,11 +52,17 @@ namespace LoginPolicySupport.Tests
 			Assert.Contains("PreserveCAD: Disabling CAD!", File.ReadAllText(log));
 
 			policies.RestoreCAD();
-			Assert.Equal("0", Value(winLogon, "DisableCAD").ToString());
+			Assert.Equal(0, Assert.IsType<int>(Value(winLogon, "DisableCAD")));
 			Assert.Null(Value(cadCache, "DisableCAD"));
 
 			policies.RestoreCAD();
 			Assert.Equal("0", Value(winLogon, "DisableCAD").ToString());
+
+			// No DisableCAD value yet: cached as 0, and CAD disabled
+			Set(winLogon, "DisableCAD", null);
+			policies.PreserveCAD();
+			Assert.Equal("1", Value(winLogon, "DisableCAD").ToString());
+			Assert.Equal("0", Value(cadCache, "DisableCAD").ToString());
 		}
 
 		[Fact]
