@@ -777,9 +777,9 @@ internal partial class Module1
     internal static bool aac()
     {
         // Takes the first two letters of the current culture name in lower case, so "fr-CA" gives
-        // "fr". A culture name shorter than two characters, such as the invariant culture's empty
-        // name, makes Substring throw.
-        string name = System.Globalization.CultureInfo.CurrentCulture.Name.Substring(0, 2).ToLower();
+        // "fr". A name shorter than two characters, such as the invariant culture's empty name, is
+        // padded with spaces and matches no language.
+        string name = System.Globalization.CultureInfo.CurrentCulture.Name.PadRight(2).Substring(0, 2).ToLower();
         int m;
         // Only French is singled out here. Every other language, including a French regional
         // culture, is handled only by its two-letter prefix.
@@ -797,9 +797,9 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool aaf()
     {
-        // Same two-letter prefix rule as aac, with the same throw on a name shorter than two
+        // Same two-letter prefix rule as aac, with the same padding of a name shorter than two
         // characters.
-        string @string = System.Globalization.CultureInfo.CurrentCulture.Name.Substring(0, 2).ToLower();
+        string @string = System.Globalization.CultureInfo.CurrentCulture.Name.PadRight(2).Substring(0, 2).ToLower();
         int m;
         // The list of language prefixes the interface is treated as supporting. Any other prefix
         // returns false, so adding a language means adding its pair here.
