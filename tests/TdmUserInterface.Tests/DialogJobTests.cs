@@ -84,6 +84,47 @@ namespace TdmUserInterface.Tests
 			Assert.Contains("Password=\"Admin#1\"", Backup(backup));
 		}
 
+		// With password aging on and no scan codes the expiry box stays hidden: no user added gets it.
+		[Fact]
+		public void InitializeDriveWithPasswordAging()
+		{
+			State(s => s.Add(new XElement("Account", new XAttribute("Name", "bob"), new XAttribute("SID", "S-1-5-21-1-2-3-1014"))));
+			Run(() => new JScriptTunnel().initializeDrive("SED9Z8Y7X6"),
+				Step(Text("strWizardTagS3"), wizard => Press(wizard, "nextButton")),
+				Step(Text("strWizardTagAdmin"), wizard =>
+				{
+					// Initializing clears the drive's policies: aging is turned on as the users' step opens
+					Control step = wizard.Controls.Find("wizard_AddUserStep1", true)[0];
+					string file = Environment.GetEnvironmentVariable("WMI_STATE_FILE");
+					step.VisibleChanged += delegate
+					{
+						if (step.Visible)
+						{
+							XElement state = XElement.Load(file);
+							state.Elements("Drive").Last().Add(new XElement("Policy", new XAttribute("Type", (int)PolicyType.UserPasswordAging), new XAttribute("Value", true)));
+							state.Save(file);
+						}
+					};
+					Fill(wizard, "passwordTxt", "Admin#1", "confirmTxt", "Admin#1");
+					Press(wizard, "nextButton");
+				}),
+				Step(Text("strWizardTagDriveUser"), wizard =>
+				{
+					Fill(wizard, "userTextBox", "alice", "passwordTxt", "User#1", "confirmTxt", "User#1");
+					Press(wizard, "addButton");
+					Fill(wizard, "userTextBox", "bob", "passwordTxt", "Bob#1", "confirmTxt", "Bob#1");
+					Press(wizard, "addButton");
+					Press(wizard, "skipButton");
+				}),
+				Step(Text("strWizardTagBackup"), wizard => Press(wizard, "skipButton")),
+				On<Wizard_Init>(wizard => Press(wizard, "skipButton")));
+
+			UserAccount[] users;
+			Drive("SED9Z8Y7X6").GetUsers(AcccountType.User, out users);
+			Assert.Equal(new[] { "alice", "bob" }, users.Select(user => user.Name));
+			Assert.DoesNotContain(users, user => user.PasswordExpires);
+		}
+
 		[Fact]
 		public void ManageDriveUsers()
 		{

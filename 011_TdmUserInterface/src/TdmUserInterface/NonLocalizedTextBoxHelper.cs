@@ -44,7 +44,7 @@ namespace TdmUserInterface
 		static bool LocaleLock = false;
 
 		[DllImport("user32.dll")]
-		static extern long LoadKeyboardLayout(string pwszKLID, uint Flags);
+		static extern IntPtr LoadKeyboardLayout(string pwszKLID, uint Flags);
 
 		[DllImport("user32.dll")]
 		static extern long GetKeyboardLayoutName(StringBuilder pwszKLID);
@@ -65,7 +65,7 @@ namespace TdmUserInterface
 		{
 			// A nonzero return is treated as success; KLF_ACTIVATE makes the loaded layout the
 			// active one.
-			if (LoadKeyboardLayout(LANG_EN_US, KLF_ACTIVATE) != 0)
+			if (LoadKeyboardLayout(LANG_EN_US, KLF_ACTIVATE) != IntPtr.Zero)
 				return true;
 
 			return false;
@@ -73,7 +73,7 @@ namespace TdmUserInterface
 
 		public static bool LoadPreviousLayout()
 		{
-			if (LoadKeyboardLayout(prevLayout , KLF_ACTIVATE) != 0)
+			if (LoadKeyboardLayout(prevLayout , KLF_ACTIVATE) != IntPtr.Zero)
 				return true;
 
 			return false;

@@ -118,7 +118,7 @@ namespace TdmUserInterface
 			get
 			{
 				// The pair is built and cached on first read, so later password edits are not seen
-				// until ClearAll resets it.
+				// until ClearPassword or ClearAll resets it.
 				if (authenticatedUser == null)
 				{
 					authenticatedUser = new UserPasswordPair(this.User, SecureStringUtil.StringToSecureString(passwordTxt.Text));
@@ -129,6 +129,7 @@ namespace TdmUserInterface
 
 		public virtual void ClearPassword()
 		{
+			authenticatedUser = null;
 			passwordTxt.Text = "";
 			passwordTxt.Focus();
 		}

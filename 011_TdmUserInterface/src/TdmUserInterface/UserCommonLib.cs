@@ -406,6 +406,7 @@ namespace TdmUserInterface
         {
             InitializeComponent();
             this.contextDrive = contextDrive;
+            userAndPassword1.setUser(user);
                 userAndPassword1.setPwdScheme(contextDrive.SelectedPasswordEncoding);
                 // Under the scan-code scheme, both new-password boxes are capped at 8 characters.
                 if (contextDrive.SelectedPasswordEncoding == TdmProxy.PwdEncScheme.PWD_SCHEME_DELL_SCANCODE)

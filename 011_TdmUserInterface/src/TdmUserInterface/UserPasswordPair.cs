@@ -40,7 +40,7 @@ namespace TdmUserInterface
 				return false; ;
 			}
 
-			return user.Domain + user.Name == other.User.Domain + other.User.Name;
+			return user.Domain == other.User.Domain && user.Name == other.User.Name;
 		}
 
 		public override int GetHashCode()

@@ -69,7 +69,7 @@ namespace TdmUserInterface
                 Console.WriteLine("GetSD returns an error: " + outParams["ReturnValue"]);
                 // Only a GetSD failure sets the process exit code; the other failures below just
                 // print.
-                System.Environment.ExitCode = (int)outParams["ReturnValue"];
+                System.Environment.ExitCode = (int)(uint)outParams["ReturnValue"];
                 return;
             }
 
@@ -80,6 +80,7 @@ namespace TdmUserInterface
 
             //marshal to a std .NET string. .NET still doesn't handle allocation/deallocatio of the memory
             string stringSD = Marshal.PtrToStringAuto(stringSD_ptr);
+            Marshal.FreeHGlobal(stringSD_ptr);
             Show(stringSD, "marshalled security descriptor");
 
             //get SID of user 
@@ -113,6 +114,7 @@ namespace TdmUserInterface
             // Copies the binary descriptor out of unmanaged memory, since SetSD takes a byte
             // array.
             Marshal.Copy(sd_ptr, newSD, 0, sd_size);
+            Marshal.FreeHGlobal(sd_ptr);
 
             //prepare for set operation
             ManagementBaseObject inParams = systemSecurityClass.GetMethodParameters("SetSD");

@@ -118,7 +118,7 @@ namespace TdmUserInterface
 
             // Fields are cleared after every attempt, failed or not.
             userAndPasswordWithConfirm1.ClearAll();
-            chForceUser.Checked = true;
+            chForceUser.Checked = chForceUser.Visible;
             userAndPasswordWithConfirm1.FocusControl();
 
         }

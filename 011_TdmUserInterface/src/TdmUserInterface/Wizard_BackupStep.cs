@@ -127,6 +127,13 @@ namespace TdmUserInterface
                     System.DateTime.Now.Hour + "_" +
                     System.DateTime.Now.Minute + "_" +
                     ".txt";
+                UserAccount owner = UserAccount.getCurrent();
+                owner.makeSidValid();
+                System.Security.AccessControl.FileSecurity access = new System.Security.AccessControl.FileSecurity();
+                access.SetAccessRuleProtection(true, false);
+                access.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(new System.Security.Principal.SecurityIdentifier(owner.Sid),
+                    System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
+                System.IO.File.Create(filePath, 4096, System.IO.FileOptions.None, access).Close();
                 IniHandler.IniFile iniFile = new IniHandler.IniFile(filePath);
                 string drivePartners = contextDrive.Serial;
                 string[] SerialPartners = contextDrive.getPartnersSerial();
@@ -152,8 +159,7 @@ namespace TdmUserInterface
             }
             catch (System.Exception ex)
             {
-                System.ComponentModel.Win32Exception we = new System.ComponentModel.Win32Exception();
-                output.AppendError( we.Message );
+                output.AppendError( ex.Message );
                 return false;
             }
 
