@@ -120,6 +120,22 @@ namespace TdmUserInterface.Tests
 		[Fact]
 		public void ManageDriveSettings()
 		{
+			// An update that the drive refuses, its administrator's password changed since the
+			// login, leaves the dialog usable.
+			State(s => s.Elements("Drive").First().SetAttributeValue("PrebootPending", true));
+			Run(() => new JScriptTunnel().manageDrive("SED0A1B2C3"),
+				Login("Admin#2024"),
+				On<AdvanceSettingForm>(form =>
+				{
+					State(s =>
+					{
+						s.Elements("Drive").First().SetAttributeValue("PrebootPending", true);
+						s.Elements("Drive").First().Element("User").SetAttributeValue("Password", "Admin#9");
+					});
+					Press(form, "buttonUpdatePreboot");
+				}),
+				Message(DialogResult.OK),
+				On<AdvanceSettingForm>(form => Press(form, "doneButton")));
 			State(s => s.Elements("Drive").First().SetAttributeValue("PrebootPending", true));
 			string backup = Folder();
 			using (RegistryKey gpo = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Policies\NordaRel\Trusted Drive Manager"))
@@ -147,7 +163,7 @@ namespace TdmUserInterface.Tests
 			Assert.True(drive.GetPolicy(PolicyType.SYNCH));
 			Assert.True(drive.CachesLastUser);
 			Assert.True(drive.SSOPolicy);
-			Assert.Equal(new[] { Text("strSSOEnabled1") + " " + Text("strSSOEnabled2"), Text("strSuccessBackupComplete") }, Messages);
+			Assert.Equal(new[] { Text("strErrorInvalidPwd"), Text("strSSOEnabled1") + " " + Text("strSSOEnabled2"), Text("strSuccessBackupComplete") }, Messages);
 			Assert.Contains("Password=\"Admin#2024\"", Backup(backup));
 		}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -67,7 +68,31 @@ namespace TdmUserInterface.Tests
 			string status = new JScriptTunnel().getDriveStatus("SED0A1B2C3");
 			Assert.StartsWith("{\"SED0A1B2C3\":{\"isinitialize\":true,\"islockonstartup\":true,\"islock\":true,\"physicaldisk\":\"PHYSICALDRIVE0\",", status);
 			Assert.EndsWith("\"isremotemanagement\":false,\"isremoterecovery\":false}}", status);
+			Assert.Contains("\"userenrolled\":true,\"iscurrentadmin\":true", status);
 			Assert.Contains("\"isinitialize\":false", new JScriptTunnel().getDriveStatus("SED9Z8Y7X6"));
+
+			// A user who is neither an administrator nor on the drive (nobody), through the example
+			// host, on a registry and a copy of the state of that user's own
+			string bin = Path.GetDirectoryName(typeof(JScriptTunnel).Assembly.Location);
+			string home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "tdmui-" + Guid.NewGuid().ToString("N"))).FullName;
+			File.Copy(Environment.GetEnvironmentVariable("WMI_STATE_FILE"), Path.Combine(home, "state.xml"));
+			Process.Start("chmod", "-R a+rwX '" + home + "'").WaitForExit();
+			ProcessStartInfo start = new ProcessStartInfo("setpriv", "--reuid=65534 --regid=65534 --clear-groups xvfb-run -a sh -c "
+				+ "'mono ComHost.exe TdmUserInterface.JScriptTunnel refreshDrivesList && mono ComHost.exe TdmUserInterface.JScriptTunnel getDriveStatus SED0A1B2C3'");
+			start.WorkingDirectory = bin;
+			start.UseShellExecute = false;
+			start.RedirectStandardOutput = true;
+			start.EnvironmentVariables["HOME"] = home;
+			start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(home, "registry");
+			start.EnvironmentVariables["WMI_STATE_FILE"] = Path.Combine(home, "state.xml");
+			using (Process process = Process.Start(start))
+			{
+				status = process.StandardOutput.ReadToEnd();
+				process.WaitForExit();
+			}
+			Directory.Delete(home, true);
+			Assert.Contains("{\"SED0A1B2C3\":{\"isinitialize\":true,", status);
+			Assert.Contains("\"userenrolled\":false,\"iscurrentadmin\":false", status);
 		}
 
 		[Fact]

@@ -827,6 +827,8 @@ namespace TdmUserInterface
         {
             contextDrive.RealDrive.refresh();
 
+            for (int i = tabControl1.TabPages.Count - 1; 0 <= i; --i)
+                tabControl1.TabPages[i].Dispose();
             tabControl1.TabPages.Clear();
 
             // placed main tab
@@ -932,7 +934,8 @@ namespace TdmUserInterface
                 this.removeUserButton.Enabled = false;
                 // Index 0 exists only when the list is not empty. Clearing the selection stops
                 // SelectedIndexChanged from enabling the remove button again.
-                this.driveUsersListView.Items[0].Selected = false; // prevent handler from enabling removeuserbutton
+                if (0 < driveUsersListView.Items.Count)
+                    this.driveUsersListView.Items[0].Selected = false; // prevent handler from enabling removeuserbutton
                 this.driveUsersListView.Enabled = false; // prevent modification of users.
             }
 
@@ -1574,7 +1577,7 @@ namespace TdmUserInterface
 
         /// <summary>
         /// Not wired to the button; InitializeComponent attaches buttonUpdatePreboot_Click_1. On
-        /// failure the form stays disabled and the reminder flag is set again.
+        /// failure the reminder flag is set again.
         /// </summary>
         protected virtual void buttonUpdatePreboot_Click(object sender, EventArgs e)
         {
@@ -1588,6 +1591,7 @@ namespace TdmUserInterface
                 this.preboot_state = TdmProxy.PrebootState.NO_UPDATE;
                 this.RefreshDisplay();
             } else {
+                this.Enabled = true;
                 NiceOutputForm no = new NiceOutputForm();
                 no.OutputReturnCode(rc);
                 TdmProxy.TDrive.SetPrebootUpdateReminder(true);
@@ -1613,6 +1617,7 @@ namespace TdmUserInterface
                 this.preboot_state = TdmProxy.PrebootState.NO_UPDATE;
                 this.RefreshDisplay();
             } else {
+                this.Enabled = true;
                 NiceOutputForm no = new NiceOutputForm();
                 no.OutputReturnCode(rc);
                 TdmProxy.TDrive.SetPrebootUpdateReminder(true);

@@ -41,6 +41,7 @@ namespace TdmUserInterface {
 					retVal = true;
 			}
 			catch(Exception ) {
+				retVal = true;
 			}
 			return retVal;
 		}

@@ -62,8 +62,9 @@ namespace TdmUserInterface
 			bool retVal = true;
 			try {
 				if(this.SomeDriveIsInitialized()) {
-					Form form = new UninitializeWarning();
-					retVal = (form.ShowDialog() == DialogResult.Yes);
+					using(Form form = new UninitializeWarning()) {
+						retVal = (form.ShowDialog() == DialogResult.Yes);
+					}
 				}
 			}
 			catch(Exception ) {
@@ -118,6 +119,7 @@ namespace TdmUserInterface
 					nf.OutputReturnCode(errorCode);
 				}
 			}
+			form.Dispose();
 
 			return true;
 		}

@@ -167,7 +167,7 @@ namespace TdmUserInterface {
 
 
 		private void removeInActualBuildPanel_Click(object sender, EventArgs e) {
-			this.DialogResult = System.Windows.Forms.DialogResult.OK;
+			this.okButton.PerformClick();
 		}
 
 		private void DriveAuthentication_InputLanguageChanged(object sender, System.Windows.Forms.InputLanguageChangedEventArgs e) {

@@ -28,7 +28,8 @@ namespace TdmUserInterface
         void moreInfoLinkLabel_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             // Always opens the link in Internet Explorer, not the default browser.
-            Process.Start("IExplore.exe",link);
+            using (Process.Start("IExplore.exe",link)) {
+            }
         }
 
         void closeFormButton_Click(object sender, EventArgs e)

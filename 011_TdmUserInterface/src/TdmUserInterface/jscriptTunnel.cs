@@ -69,7 +69,7 @@ namespace TdmUserInterface {
 		
 		public static bool IsCurrentUserAnAdmin() {
 			using (WaveTrace __trace = new WaveTrace("TDMUI::JScriptTunnel::IsCurrentUserAnAdmin")) {
-				return true;
+				return new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator);
 			}
 		}
 
@@ -188,6 +188,9 @@ namespace TdmUserInterface {
 				bool enrolled = false;
 				try {
 					if (!drive.WMIConnected) {
+						drive.refresh();
+					}
+					if (!drive.WMIConnected) {
 						return true;
 					}
 
@@ -278,9 +281,14 @@ namespace TdmUserInterface {
 										if (DialogResult.OK == frmS.ShowDialog()) {
 											retCode = trustedDrv.RealDrive.Unlock(uact, frmS.NewPassword);
 										}
+										frmS.Dispose();
+									}
+									if (0 != retCode) {
+										PopupOutputBoard.getInstance().OutputReturnCode(retCode);
 									}
 								}
 							}
+							frm.Dispose();
 						}
 					}
 					
@@ -308,6 +316,7 @@ namespace TdmUserInterface {
 							__trace.info("TDMUI::JScriptTunnel::manageDrive - shows form");
 							AdvanceSettingForm frm = new AdvanceSettingForm(trustedDrv);
 							frm.ShowDialog();
+							frm.Dispose();
 						}
 					}
 				} catch (System.Runtime.Remoting.RemotingException rex) {
@@ -340,6 +349,7 @@ namespace TdmUserInterface {
 							if (!StaticTool.hasEnhancedMSCSP()) {
 								TdmErrorFormWithLink frmErr = new TdmErrorFormWithLink(Resource.strApplication, Resource.strErrorCspBelowMinimum, Resource.strUrlCspError);
 								frmErr.ShowDialog();
+								frmErr.Dispose();
 							} else {
 								bool canContinue = true;
 								try {
@@ -363,6 +373,7 @@ namespace TdmUserInterface {
 									} else {
 										Wizard_Init wiz = new Wizard_Init(trustedDrv);
 										wiz.ShowDialog();
+										wiz.Dispose();
 										Application.DoEvents();
 										System.Threading.Thread.Sleep(500);
 									}
@@ -419,6 +430,7 @@ namespace TdmUserInterface {
 								Form frm = null;
 								frm = new SimpleUpdateUserForm(trustedDrv.RealDrive, uact);
 								frm.ShowDialog();
+								frm.Dispose();
 							}
 						}
 					}
@@ -468,6 +480,7 @@ namespace TdmUserInterface {
 										}
 									}
 								}
+								frm.Dispose();
 							}
 						}
 					}
