@@ -72,12 +72,14 @@ namespace TdmUserInterface.Tests
 			Assert.Contains("\"isinitialize\":false", new JScriptTunnel().getDriveStatus("SED9Z8Y7X6"));
 
 			// A user who is neither an administrator nor on the drive (nobody), through the example
-			// host, on a registry and a copy of the state of that user's own
+			// host, on a registry and a copy of the state of that user's own; it may read the build
+			// wherever it lies
 			string bin = Path.GetDirectoryName(typeof(JScriptTunnel).Assembly.Location);
 			string home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "tdmui-" + Guid.NewGuid().ToString("N"))).FullName;
 			File.Copy(Environment.GetEnvironmentVariable("WMI_STATE_FILE"), Path.Combine(home, "state.xml"));
 			Process.Start("chmod", "-R a+rwX '" + home + "'").WaitForExit();
-			ProcessStartInfo start = new ProcessStartInfo("setpriv", "--reuid=65534 --regid=65534 --clear-groups xvfb-run -a sh -c "
+			ProcessStartInfo start = new ProcessStartInfo("setpriv", "--reuid=65534 --regid=65534 --clear-groups "
+				+ "--inh-caps=+dac_read_search --ambient-caps=+dac_read_search xvfb-run -a sh -c "
 				+ "'mono ComHost.exe TdmUserInterface.JScriptTunnel refreshDrivesList && mono ComHost.exe TdmUserInterface.JScriptTunnel getDriveStatus SED0A1B2C3'");
 			start.WorkingDirectory = bin;
 			start.UseShellExecute = false;
