@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using TdmUtil;
 using Xunit;
 
@@ -24,6 +26,33 @@ namespace TdmUtil.Tests
 			PjsonObj again = new PjsonObj();
 			again.parse(obj.ToString());
 			Assert.Equal(text, again.ToString());
+
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			try
+			{
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+				PjsonObj german = new PjsonObj();
+				german.parse(text);
+				Assert.Equal(-12.5, german.getDouble("n", 0));
+				Assert.Equal(text, german.ToString());
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+		}
+
+		[Fact]
+		public void PutKeepsArraysAndNumbers()
+		{
+			PjsonObj obj = new PjsonObj();
+			obj.parse(text);
+			PjsonObj copy = new PjsonObj();
+			copy.Put("list", obj.getJArr("list"));
+			copy.Put("big", 5000000000L);
+			copy.Put("price", 2.5m);
+			copy.getJArr("list").Add(7L).Add(obj.getJArr("list").getJObj(3).getJArr("x"));
+			Assert.Equal("{\"list\":[1,true,null,{\"x\":[]},7,[]],\"big\":5000000000,\"price\":2.5}", copy.ToString());
 		}
 
 		[Fact]
@@ -38,6 +67,7 @@ namespace TdmUtil.Tests
 			Assert.True(other.getHead().syncIn());
 			Assert.Equal(text, other.getHead().ToString());
 			Assert.False(new PjsonFileService(file + ".missing").syncIn());
+			Assert.False(new PjsonFileService(Path.Combine(file + ".missing", "tree")).syncOut());
 		}
 
 		[Fact]

@@ -20,9 +20,9 @@ namespace TdmUtil {
 
 		// does not lock (so is only useful within classes to avoid calling monitor twice on the same object)
 		protected PjsonArray AddQuiet(object val) {
-			// Conversion: null becomes PjsonObj.NULL; int, float and double become numbers; bool
-			// becomes a boolean; a PjsonObj is copied; anything else becomes a string of its
-			// ToString. For example, 5L (a long) is stored as the string "5".
+			// Conversion: null becomes PjsonObj.NULL; int, long, float, double and decimal become
+			// numbers; bool becomes a boolean; a PjsonObj or PjsonArray is copied; anything else
+			// becomes a string of its ToString.
 			if(val == null) {
 				AddImm(PjsonObj.NULL);
 			}
@@ -32,7 +32,7 @@ namespace TdmUtil {
 			else if(val is int) {
 				AddImm(new PjsonNumber((int)val));
 			}
-			else if(val is Single || val is double) {
+			else if(val is long || val is Single || val is double || val is decimal) {
 				AddImm(new PjsonNumber(Convert.ToDouble(val)));
 			}
 			else if(val is bool) {
@@ -43,6 +43,10 @@ namespace TdmUtil {
 				// not seen. createObjQuiet has already appended it.
 				PjsonObj newOne = createObjQuiet();
 				newOne.parse(val.ToString());
+			}
+			else if(val is PjsonArray) {
+				PjsonArray newArr = createArrQuiet();
+				newArr.parse(new PjsonTokener(val.ToString()));
 			}
 			else {
 				AddImm(new PjsonString(val.ToString()));
@@ -138,15 +142,17 @@ namespace TdmUtil {
 		public string ToJoinString(string separator) {
 			object o;
 			StringList sList = new StringList();
-			for(int i = 0; i < content.Count; i++) {
-				o = content[i];
-				if(o != null) {
-					if(o is PjsonString) {
-						PjsonString ps = (PjsonString)o;
-						sList.Add(ps.getString());
-					}
-					else {
-						sList.Add(o.ToString()); 
+			lock(content) {
+				for(int i = 0; i < content.Count; i++) {
+					o = content[i];
+					if(o != null) {
+						if(o is PjsonString) {
+							PjsonString ps = (PjsonString)o;
+							sList.Add(ps.getString());
+						}
+						else {
+							sList.Add(o.ToString()); 
+						}
 					}
 				}
 			}

@@ -25,13 +25,14 @@ namespace TdmUtil {
 			if(!retVal) {
 				return false;
 			}
-			// Write errors are swallowed; true is returned even if the file was not written.
+			// A write error returns false.
 			try {
-				TextWriter tw = new StreamWriter(filename);
-				tw.Write(str);
-				tw.Close();
+				using(TextWriter tw = new StreamWriter(filename)) {
+					tw.Write(str);
+				}
 			}
 			catch {
+				retVal = false;
 			}
 			return retVal;
 		}
@@ -39,9 +40,9 @@ namespace TdmUtil {
 		public override bool syncIn() {
 			string str = null;
 			try {
-				TextReader tr = new StreamReader(filename);
-				str = tr.ReadToEnd();
-				tr.Close();
+				using(TextReader tr = new StreamReader(filename)) {
+					str = tr.ReadToEnd();
+				}
 			}
 			catch {
 			}

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows.Forms;
 using System.Text;
 
@@ -39,7 +40,7 @@ namespace TdmUtil
 
         public override string ToString()
         {
-            return source.ToString();
+            return source.ToString(CultureInfo.InvariantCulture);
         }
 
         public static PjsonNumber parse(PjsonTokener x)
@@ -64,7 +65,7 @@ namespace TdmUtil
             x.back();
             try
             {
-                return new PjsonNumber(Convert.ToDouble(sb.ToString().Trim()));
+                return new PjsonNumber(Convert.ToDouble(sb.ToString().Trim(), CultureInfo.InvariantCulture));
             }
             catch
             {

@@ -103,8 +103,8 @@ namespace TdmUtil
         }
 
         /// <summary>
-        /// Null maps to the shared NULL. A PjsonObj is deep-copied by serializing and reparsing
-        /// into a new child, so later edits to the source don't show here.
+        /// Null maps to the shared NULL. A PjsonObj or PjsonArray is deep-copied by serializing and
+        /// reparsing into a new child, so later edits to the source don't show here.
         /// </summary>
         protected PjsonObj PutQuiet(String key, object val)
         {
@@ -121,7 +121,12 @@ namespace TdmUtil
                 PjsonObj newJson = createObjQuiet(key);
                 newJson.parse(val.ToString());
             }
-            else if (val is int || val is float || val is double)
+            else if (val is PjsonArray)
+            {
+                PjsonArray newArr = createArrQuiet(key);
+                newArr.parse(new PjsonTokener(val.ToString()));
+            }
+            else if (val is int || val is long || val is float || val is double || val is decimal)
             {
                 PutIntern(key, new PjsonNumber(Convert.ToDouble(val)));
             }
