@@ -37,9 +37,10 @@ namespace PwdGenerator
 			mParam = param;
 			status = PasswordStatus.NonComplied;
 			mRandom = random;
-			// The target length is picked once, inclusive of both ends: with min 8 and max 12, any
-			// length from 8 to 12.
-			mLength = mRandom.Next(mParam.minLength, mParam.maxLength + 1);
+			// The target length is picked once, inclusive of both ends and no shorter than the
+			// category minimums together: with min 8 and max 12, any length from 8 to 12.
+			mLength = mRandom.Next(Math.Max(mParam.minLength, mParam.minNonAlaphaNumericChar + mParam.minUpperCaseChar + mParam.minDigitChar), mParam.maxLength + 1);
+			UpdatePasswordStatus();
 		}
 
 
@@ -439,9 +440,9 @@ namespace PwdGenerator
 			}
 			else if (PasswordStatus.ReachMinLengthNonComplied == filteredPwd.Status)
 			{
-				// Here only chars of a category still below its minimum are accepted; the loop
-				// ends on any status change.
-				while (filteredPwd.Status == PasswordStatus.ReachMinLengthNonComplied)
+				// Here only chars of a category still below its minimum are accepted until every
+				// minimum is met; then any char fills the remaining length.
+				while (filteredPwd.Status == PasswordStatus.ReachMinLengthNonComplied || PasswordStatus.NoCompliedButMeetAllMinRequirement == filteredPwd.Status)
 				{
 					string rndStr = GetRandomString(mParam.maxLength * 4);
 					SelectGoodCharFromString(rndStr, filteredPwd);
