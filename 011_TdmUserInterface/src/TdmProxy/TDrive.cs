@@ -122,8 +122,8 @@ namespace TdmProxy
 
 		/// <summary>
 		/// The serial is cached after the first non-empty read; an empty or null value is read
-		/// again on each access. If refresh finds nothing, mObject stays null and the indexer
-		/// throws.
+		/// again on each access. If refresh finds nothing, mObject stays null and the serial is
+		/// empty.
 		/// </summary>
 		public string Serial {
 			get {
@@ -133,7 +133,7 @@ namespace TdmProxy
 				if (mObject == null) {
 					refresh();
 				}
-				serial = (string)mObject["SerialNumber"];
+				serial = (mObject == null) ? "" : (string)mObject["SerialNumber"];
 				if (serial == null) {
 					serial = "";
 				}
@@ -359,8 +359,8 @@ namespace TdmProxy
 		}
 
 		/// <summary>
-		/// The machineName argument is overwritten with the local name, so the comparison always
-		/// matches and the local scope is always used; username and password are then unused.
+		/// The local machine is rebooted through the local scope; any other machine through its
+		/// own, connecting with username and password.
 		/// </summary>
 		public static void RebootSystem(string machineName, string username, string password){
 			ManagementScope scope = null;           
@@ -372,8 +372,8 @@ namespace TdmProxy
 				options.Impersonation = ImpersonationLevel.Impersonate;
 				options.EnablePrivileges = true;
 				//get machine name and check local
-			    machineName = System.Environment.MachineName;
-			    if(machineName.ToUpper() == System.Environment.MachineName.ToUpper()){
+			    string localName = System.Environment.MachineName;
+			    if(machineName.ToUpper() == localName.ToUpper()){
 				  scope = new ManagementScope("\\ROOT\\CIMV2" , options);
 			    }
 			    else {

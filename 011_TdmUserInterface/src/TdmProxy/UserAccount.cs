@@ -349,6 +349,10 @@ namespace TdmProxy
             catch (Exception)
             {
             }
+            finally
+            {
+                if (de1 != null) de1.Dispose();
+            }
             PropertyCollection props = de.Properties;
             object objectSid = props["objectSid"].Value;
             this.userAccount["FullName"] = (String)props["FullName"].Value;
@@ -374,8 +378,10 @@ namespace TdmProxy
             using (new WaveTrace("TDMPROXY::UserAccount::checkAndUpdateUser - ENTER"))
             {
 
-                DirectoryEntry de = GetDirectoryEntry();
-                setProperty(de);
+                using (DirectoryEntry de = GetDirectoryEntry())
+                {
+                    setProperty(de);
+                }
 
                 return true;
             }
@@ -390,8 +396,10 @@ namespace TdmProxy
             {
                 try
                 {
-                    DirectoryEntry ade = new DirectoryEntry(adpath);
-                    setProperty(ade);
+                    using (DirectoryEntry ade = new DirectoryEntry(adpath))
+                    {
+                        setProperty(ade);
+                    }
                 }
                 catch (Exception e)
                 {
