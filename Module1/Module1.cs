@@ -624,7 +624,7 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe tagSAFEARRAY* SafeArrayCreateVector(ushort p0, int p1, uint p2);
 
-    internal unsafe static int wr(ao* _Dest, char* _Source)
+    internal unsafe static int wcscpy_s(ao* _Dest, char* _Source)
     {
         // Copies a wide string into a fixed 260-character buffer. The count passed to wcscpy_s is
         // in characters, not bytes, so _Dest must hold at least 260 chars. A longer source makes
@@ -632,10 +632,10 @@ internal partial class Module1
         return wcscpy_s((char*)_Dest, 260uL, _Source);
     }
 
-    internal unsafe static int ws(ao* _Dest, char* _Source)
+    internal unsafe static int wcscat_s(ao* _Dest, char* _Source)
     {
-        // Appends into the same 260-character buffer as wr. The combined length plus terminator
-        // must fit in 260 chars or wcscat_s fails.
+        // Appends into the same 260-character buffer as wcscpy_s. The combined length plus
+        // terminator must fit in 260 chars or wcscat_s fails.
         return wcscat_s((char*)_Dest, 260uL, _Source);
     }
 
@@ -774,7 +774,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool aac()
+    internal static bool IsFrench()
     {
         // Takes the first two letters of the current culture name in lower case, so "fr-CA" gives
         // "fr". A name shorter than two characters, such as the invariant culture's empty name, is
@@ -797,7 +797,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool aaf()
     {
-        // Same two-letter prefix rule as aac, with the same padding of a name shorter than two
+        // Same two-letter prefix rule as IsFrench, with the same padding of a name shorter than two
         // characters.
         string @string = System.Globalization.CultureInfo.CurrentCulture.Name.PadRight(2).Substring(0, 2).ToLower();
         int m;
@@ -1155,7 +1155,7 @@ internal partial class Module1
         }
     }
 
-    internal static void aej(byte[] buffer)
+    internal static void GetRandomBytes(byte[] buffer)
     {
         // Fills the whole buffer with random bytes from the system generator. The buffer length
         // decides how many bytes are produced, and an empty array stays empty.
