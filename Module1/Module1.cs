@@ -696,8 +696,8 @@ internal partial class Module1
         // open.
         if (*(long*)i != 0)
         {
-            char* value = age(key);
-            return RegDeleteKeyW((HKEY__*)(*(long*)i), value);
+            char* subKey = age(key);
+            return RegDeleteKeyW((HKEY__*)(*(long*)i), subKey);
         }
 
         // Returns 2 when no key handle is open, without touching the registry. Callers see this
@@ -711,12 +711,12 @@ internal partial class Module1
         if (*(long*)i != 0)
         {
             char* ptr;
-            char* value2 = null;
-            // An empty name leaves value2 null, so RegSetValueExW writes the key's default value
+            char* valueName = null;
+            // An empty name leaves valueName null, so RegSetValueExW writes the key's default value
             // instead of a named one.
             if (!agg(name))
             {
-                value2 = age(name);
+                valueName = age(name);
             }
 
             ptr = age(value);
@@ -730,7 +730,7 @@ internal partial class Module1
             // Writes a string value (type 1) from the value's own characters. The byte count
             // includes the terminator and is doubled for two-byte chars, so "abc" is stored as (3
             // + 1) * 2 = 8 bytes.
-            return RegSetValueExW((HKEY__*)(*(long*)i), value2, 0u, 1u, (byte*)ptr, (uint)((lstrlenW(ptr) + 1) * 2));
+            return RegSetValueExW((HKEY__*)(*(long*)i), valueName, 0u, 1u, (byte*)ptr, (uint)((lstrlenW(ptr) + 1) * 2));
         }
 
         return 2;
@@ -799,27 +799,27 @@ internal partial class Module1
     {
         // Same two-letter prefix rule as IsFrench, with the same padding of a name shorter than two
         // characters.
-        string @string = System.Globalization.CultureInfo.CurrentCulture.Name.PadRight(2).Substring(0, 2).ToLower();
+        string name = System.Globalization.CultureInfo.CurrentCulture.Name.PadRight(2).Substring(0, 2).ToLower();
         int m;
         // The list of language prefixes the interface is treated as supporting. Any other prefix
         // returns false, so adding a language means adding its pair here.
-        if ((@string[0] == 'c' && @string[1] == 's')
-            || (@string[0] == 'd' && @string[1] == 'a')
-            || (@string[0] == 'd' && @string[1] == 'e')
-            || (@string[0] == 'e' && @string[1] == 'n')
-            || (@string[0] == 'e' && @string[1] == 's')
-            || (@string[0] == 'f' && @string[1] == 'i')
-            || (@string[0] == 'f' && @string[1] == 'r')
-            || (@string[0] == 'i' && @string[1] == 't')
-            || (@string[0] == 'n' && @string[1] == 'b')
-            || (@string[0] == 'n' && @string[1] == 'l')
-            || (@string[0] == 'n' && @string[1] == 'n')
-            || (@string[0] == 'n' && @string[1] == 'o')
-            || (@string[0] == 'p' && @string[1] == 'l')
-            || (@string[0] == 'p' && @string[1] == 't')
-            || (@string[0] == 'r' && @string[1] == 'o')
-            || (@string[0] == 's' && @string[1] == 'v')
-            || (@string[0] == 't' && @string[1] == 'r'))
+        if ((name[0] == 'c' && name[1] == 's')
+            || (name[0] == 'd' && name[1] == 'a')
+            || (name[0] == 'd' && name[1] == 'e')
+            || (name[0] == 'e' && name[1] == 'n')
+            || (name[0] == 'e' && name[1] == 's')
+            || (name[0] == 'f' && name[1] == 'i')
+            || (name[0] == 'f' && name[1] == 'r')
+            || (name[0] == 'i' && name[1] == 't')
+            || (name[0] == 'n' && name[1] == 'b')
+            || (name[0] == 'n' && name[1] == 'l')
+            || (name[0] == 'n' && name[1] == 'n')
+            || (name[0] == 'n' && name[1] == 'o')
+            || (name[0] == 'p' && name[1] == 'l')
+            || (name[0] == 'p' && name[1] == 't')
+            || (name[0] == 'r' && name[1] == 'o')
+            || (name[0] == 's' && name[1] == 'v')
+            || (name[0] == 't' && name[1] == 'r'))
         {
             m = 1;
         }
