@@ -16,19 +16,19 @@ namespace AddACLEntry
                 object dllObject;
 
                 // get the type of what we want to activate
-                Type license = dllAssembly.GetType("WAVE_LICENSING.WaveLicenseWrapper");
+                Type wrapperType = dllAssembly.GetType("WAVE_LICENSING.WaveLicenseWrapper");
                 
                 try
                 {
                     //We create an instance of the DLL object
-                    dllObject = Activator.CreateInstance(license);
+                    dllObject = Activator.CreateInstance(wrapperType);
                     if (dllObject == null)
                     {
                         return;
                     }
                     
                     //invoking the method from the DLL
-                    MethodInfo methodInfo_target = license.GetMethod("WL_LicenseInitiateSettings");
+                    MethodInfo methodInfo_target = wrapperType.GetMethod("WL_LicenseInitiateSettings");
                     if( methodInfo_target != null)
                     {
                         methodInfo_target.Invoke(dllObject, null);
