@@ -27,8 +27,7 @@ namespace ToolkitCustomAction
             // Does nothing and always succeeds; Configuration is registered in Commit instead.
             using (new EnterBlock("ConfigurationInstaller.Install()"))
             {
-                int retcode = 0;
-                return retcode;
+                return 0;
             }
         }
 
@@ -86,9 +85,7 @@ namespace ToolkitCustomAction
         {
             using (new EnterBlock("ConfigurationInstaller.Rollback()"))
             {
-                int retcode = 0;
-
-                return retcode;
+                return 0;
             }
         }
 
@@ -105,9 +102,7 @@ namespace ToolkitCustomAction
             // after uninstall.
             using (new EnterBlock("ConfigurationInstaller.Uninstall()"))
             {
-                int retcode = 0;
-
-                return retcode;
+                return 0;
             }
         }
 
