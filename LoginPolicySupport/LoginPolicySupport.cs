@@ -126,14 +126,14 @@ namespace LoginPolicySupport
         {
             try
             {
-                Microsoft.Win32.RegistryKey HKLM_Base2 = Microsoft.Win32.Registry.LocalMachine;
-                Microsoft.Win32.RegistryKey CADCacheKey1 = HKLM_Base2.OpenSubKey(sCADCache, true);
-                if (CADCacheKey1 != null)
+                Microsoft.Win32.RegistryKey HKLM_Base = Microsoft.Win32.Registry.LocalMachine;
+                Microsoft.Win32.RegistryKey CADCacheKey = HKLM_Base.OpenSubKey(sCADCache, true);
+                if (CADCacheKey != null)
                 {
                     Int32 CADVal;
                     // When no cached value exists, for example on a second call, ToString throws
                     // and the catch only logs. This makes repeated calls harmless.
-                    string val = CADCacheKey1.GetValue("DisableCAD").ToString();
+                    string val = CADCacheKey.GetValue("DisableCAD").ToString();
                     if(val == "0")
                         CADVal = 0;
                     else
@@ -141,14 +141,14 @@ namespace LoginPolicySupport
 
                     // The cached value is deleted before WinLogon is opened, so it is gone even if
                     // the WinLogon key turns out to be missing.
-                    CADCacheKey1.DeleteValue("DisableCAD");
-                    CADCacheKey1.Close();
+                    CADCacheKey.DeleteValue("DisableCAD");
+                    CADCacheKey.Close();
 
-                    Microsoft.Win32.RegistryKey CADPolicyKey1 = HKLM_Base2.OpenSubKey(sDisableCADPath, true);
-                    if (CADPolicyKey1 != null)
+                    Microsoft.Win32.RegistryKey CADPolicyKey = HKLM_Base.OpenSubKey(sDisableCADPath, true);
+                    if (CADPolicyKey != null)
                     {
-                        CADPolicyKey1.SetValue("DisableCAD", CADVal);
-                        CADPolicyKey1.Close();
+                        CADPolicyKey.SetValue("DisableCAD", CADVal);
+                        CADPolicyKey.Close();
                     }
                 }
             }
