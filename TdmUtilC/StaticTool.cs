@@ -15,12 +15,12 @@ namespace TdmUtilC
 	{
         public static bool CheckAtaVersion()
         {
-            return Util.cdt(false);
+            return Util.IsAtaVersionSupported(false);
         }
 
         public static bool CheckWinLogonVersion()
         {
-            return Util.cds();
+            return Util.IsWinLogonVersionSupported();
         }
 
 		public static string GetMachineIP()

@@ -13,7 +13,7 @@ namespace TdmUtilC
     {
         // ATA pass-through commands need Windows XP (5.1) or later; XP itself only from its
         // second service pack when requireServicePack2 is set.
-        public static bool cdt(bool requireServicePack2)
+        public static bool IsAtaVersionSupported(bool requireServicePack2)
         {
             OperatingSystem os = Environment.OSVersion;
             if (requireServicePack2 && os.Version.Major == 5 && os.Version.Minor == 1)
@@ -24,13 +24,13 @@ namespace TdmUtilC
         }
 
         // The Winlogon that passes the preboot logon on is the one of Windows XP (5.1) or later.
-        public static bool cds()
+        public static bool IsWinLogonVersionSupported()
         {
             return Environment.OSVersion.Version >= new Version(5, 1);
         }
 
         // The group key: SHA-1 of the drives' keys, in hex.
-        public static string bys(string value)
+        public static string ComputeGroupKey(string value)
         {
             using (SHA1 sha = SHA1.Create())
             {
@@ -39,7 +39,7 @@ namespace TdmUtilC
             }
         }
 
-        public static DataStore.TrustedDriveGroupRow byt(DataStore.TrustedDriveGroupDataTable table, string key)
+        public static DataStore.TrustedDriveGroupRow FindOrAddGroup(DataStore.TrustedDriveGroupDataTable table, string key)
         {
             DataStore.TrustedDriveGroupRow group = (DataStore.TrustedDriveGroupRow)table.Rows.Find(key);
             if (group == null)
@@ -52,7 +52,7 @@ namespace TdmUtilC
         }
 
         // Adds the drive's row to the group, or replaces the blob of the row a former store left.
-        public static void byu(DataStore.TrustedDriveDataTable table, DataStore.TrustedDriveGroupRow group, DriveDescription driveDescription)
+        public static void StoreDrive(DataStore.TrustedDriveDataTable table, DataStore.TrustedDriveGroupRow group, DriveDescription driveDescription)
         {
             DataStore.TrustedDriveRow drive = null;
             foreach (DataStore.TrustedDriveRow row in table.Rows)
@@ -73,7 +73,7 @@ namespace TdmUtilC
             drive.RecoveryBlob = driveDescription.RecoveryBlob;
         }
 
-        public static void byv(DataStore.OperatingSystemDataTable table)
+        public static void StoreOperatingSystem(DataStore.OperatingSystemDataTable table)
         {
             DataStore.OperatingSystemRow row = table.Rows.Count > 0
                 ? (DataStore.OperatingSystemRow)table.Rows[0]

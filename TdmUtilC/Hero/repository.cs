@@ -24,19 +24,19 @@ namespace TdmUtilC.Hero
                     value.Append(driveDescription.Key);
                 }
 
-                string key = Util.bys(value.ToString());
+                string key = Util.ComputeGroupKey(value.ToString());
 
                 DataStore.TrustedDriveGroupDataTable TrustedDriveGroup_table = (DataStore.TrustedDriveGroupDataTable)store.Tables["TrustedDriveGroup"];
                 DataStore.TrustedDriveDataTable TrustedDrive_table = (DataStore.TrustedDriveDataTable)store.Tables["TrustedDrive"];
 
-                DataStore.TrustedDriveGroupRow group = Util.byt(TrustedDriveGroup_table, key);
+                DataStore.TrustedDriveGroupRow group = Util.FindOrAddGroup(TrustedDriveGroup_table, key);
 
                 foreach (DriveDescription driveDescription in driveDescriptions)
                 {
-                    Util.byu(TrustedDrive_table, group, driveDescription);
+                    Util.StoreDrive(TrustedDrive_table, group, driveDescription);
                 }
 
-                Util.byv((DataStore.OperatingSystemDataTable)store.Tables["OperatingSystem"]);
+                Util.StoreOperatingSystem((DataStore.OperatingSystemDataTable)store.Tables["OperatingSystem"]);
             }
         }
 
