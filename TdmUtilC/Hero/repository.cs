@@ -26,14 +26,14 @@ namespace TdmUtilC.Hero
 
                 string key = Util.ComputeGroupKey(value.ToString());
 
-                DataStore.TrustedDriveGroupDataTable TrustedDriveGroup_table = (DataStore.TrustedDriveGroupDataTable)store.Tables["TrustedDriveGroup"];
-                DataStore.TrustedDriveDataTable TrustedDrive_table = (DataStore.TrustedDriveDataTable)store.Tables["TrustedDrive"];
+                DataStore.TrustedDriveGroupDataTable groupTable = (DataStore.TrustedDriveGroupDataTable)store.Tables["TrustedDriveGroup"];
+                DataStore.TrustedDriveDataTable driveTable = (DataStore.TrustedDriveDataTable)store.Tables["TrustedDrive"];
 
-                DataStore.TrustedDriveGroupRow group = Util.FindOrAddGroup(TrustedDriveGroup_table, key);
+                DataStore.TrustedDriveGroupRow group = Util.FindOrAddGroup(groupTable, key);
 
                 foreach (DriveDescription driveDescription in driveDescriptions)
                 {
-                    Util.StoreDrive(TrustedDrive_table, group, driveDescription);
+                    Util.StoreDrive(driveTable, group, driveDescription);
                 }
 
                 Util.StoreOperatingSystem((DataStore.OperatingSystemDataTable)store.Tables["OperatingSystem"]);
