@@ -91,7 +91,7 @@ namespace TdmUtilC.Hero.Storage
 
             if (m_store != null)
             {
-                ((IDisposable)m_store).Dispose();
+                m_store.Dispose();
             }
         }
 
