@@ -181,7 +181,7 @@ namespace Interop.TrustedPlatformManager
   
   [ComImport]
   [TypeLibType((short)1026)]
-  [ClassInterface((short)0)]
+  [ClassInterface(ClassInterfaceType.None)]
   [Guid("7DF4DA51-F7DC-44A7-AF9B-FDC91420DE0A")]
   public class CDelegationClass : IDelegation, CDelegation
   {
@@ -194,7 +194,7 @@ namespace Interop.TrustedPlatformManager
   }
 
   [ComImport]
-  [ClassInterface((short)0)]
+  [ClassInterface(ClassInterfaceType.None)]
   [TypeLibType((short)1026)]
   [Guid("11EEC70B-7A6F-423C-B0A0-F8B2018DAF1B")]
   public class CDelegationCollectionClass : IDelegationCollection, CDelegationCollection
@@ -220,7 +220,7 @@ namespace Interop.TrustedPlatformManager
   }
 
   [ComImport]
-  [ClassInterface((short)0)]
+  [ClassInterface(ClassInterfaceType.None)]
   [Guid("44A2CF3A-22A1-4827-9383-7F741586BDF1")]
   [TypeLibType((short)1026)]
   public class CDelegationStoreManagerClass : IDelegationStoreManager, CDelegationStoreManager
@@ -256,7 +256,7 @@ namespace Interop.TrustedPlatformManager
 
   [Guid("CC041A1A-6E63-4628-B00C-C093379F6AD2")]
   [ComImport]
-  [ClassInterface((short)0)]
+  [ClassInterface(ClassInterfaceType.None)]
   [TypeLibType((short)2)]
   public class CDictionaryAttackClass : IDictionaryAttack, CDictionaryAttack
   {
@@ -327,7 +327,7 @@ namespace Interop.TrustedPlatformManager
   [ComImport]
   [TypeLibType((short)1026)]
   [Guid("E89872B9-2872-4316-9089-8034E893BE1F")]
-  [ClassInterface((short)0)]
+  [ClassInterface(ClassInterfaceType.None)]
   public class CDelegationEnumClass : IDelegationEnum, CDelegationEnum
   {
     [DispId(1)]
@@ -343,7 +343,7 @@ namespace Interop.TrustedPlatformManager
   [ComImport]
   [TypeLibType((short)1026)]
   [Guid("2B30C3FA-E4F8-4602-AA1E-D566EE719352")]
-  [ClassInterface((short)0)]
+  [ClassInterface(ClassInterfaceType.None)]
   public class CDelegationManagerClass : IDelegationManager, CDelegationManager
   {
     [MethodImpl(MethodImplOptions.InternalCall)]
@@ -378,7 +378,7 @@ namespace Interop.TrustedPlatformManager
   [Guid("6242D52B-4023-475D-9CA3-527CA76354D3")]
   [ComImport]
   [TypeLibType((short)2)]
-  [ClassInterface((short)0)]
+  [ClassInterface(ClassInterfaceType.None)]
   public class CDelegationManagerExClass : IDelegationManagerEx, CDelegationManagerEx
   {
     [DispId(1)]
@@ -412,7 +412,7 @@ namespace Interop.TrustedPlatformManager
   [Guid("96FEC49D-C17D-47A5-B6AE-FC1678B1F303")]
   [ComImport]
   [TypeLibType((short)2)]
-  [ClassInterface((short)0)]
+  [ClassInterface(ClassInterfaceType.None)]
   public class CPlatformManagerExExClass : IPlatformManagerExEx, CPlatformManagerExEx, IPlatformManagerExEx2
   {
     [DispId(1)]
@@ -428,7 +428,7 @@ namespace Interop.TrustedPlatformManager
 
   [Guid("7C69F79F-426C-41EC-90F1-896303CC13EC")]
   [ComImport]
-  [ClassInterface((short)0)]
+  [ClassInterface(ClassInterfaceType.None)]
   [TypeLibType((short)2)]
   public class CPlatformManagerEx3Class : IPlatformManagerEx3, CPlatformManagerEx3
   {
@@ -444,7 +444,7 @@ namespace Interop.TrustedPlatformManager
   [Guid("9ED7A942-19F2-4B4E-A591-5F76FE2DBCD4")]
   [ComImport]
   [TypeLibType((short)2)]
-  [ClassInterface((short)0)]
+  [ClassInterface(ClassInterfaceType.None)]
   [ComSourceInterfaces("Interop.TrustedPlatformManager.IPlatformManagerEvents\0\0")]
   public class CPlatformManagerClass : IPlatformManager, CPlatformManager, IPlatformManagerEvents_Event
   {
@@ -479,7 +479,7 @@ namespace Interop.TrustedPlatformManager
   [Guid("03F81CBA-B1F4-436D-938F-40589EE00A2A")]
   [ComImport]
   [TypeLibType((short)1026)]
-  [ClassInterface((short)0)]
+  [ClassInterface(ClassInterfaceType.None)]
   public class CPlatformManagerExClass : IPlatformManagerEx, CPlatformManagerEx
   {
     [DispId(1)]
@@ -534,7 +534,7 @@ namespace Interop.TrustedPlatformManager
   [Guid("9A377D3A-B33B-4E03-A0FC-7B0315790A62")]
   [ComImport]
   [TypeLibType((short)2)]
-  [ClassInterface((short)0)]
+  [ClassInterface(ClassInterfaceType.None)]
   public class CTPMOwnerPasswordClass : ITPMOwnerPassword, CTPMOwnerPassword
   {
     [DispId(1)]
@@ -545,7 +545,7 @@ namespace Interop.TrustedPlatformManager
   [Guid("71BA94EC-A2A5-4A8F-B5CE-77D47F8642F2")]
   [ComImport]
   [TypeLibType((short)2)]
-  [ClassInterface((short)0)]
+  [ClassInterface(ClassInterfaceType.None)]
   public class CTrustedPlatformManager2Class : ITrustedPlatformManager2, CTrustedPlatformManager2
   {
     [MethodImpl(MethodImplOptions.InternalCall)]
@@ -562,7 +562,7 @@ namespace Interop.TrustedPlatformManager
   [Guid("68FF3DE2-1B79-447D-B670-DD2B338C4971")]
   [ComImport]
   [TypeLibType((short)2)]
-  [ClassInterface((short)0)]
+  [ClassInterface(ClassInterfaceType.None)]
   public class CTrustedPlatformManagerW8Class : ITrustedPlatformManagerW8, CTrustedPlatformManagerW8
   {
     [DispId(1)]

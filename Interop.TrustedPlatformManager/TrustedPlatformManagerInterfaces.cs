@@ -17,7 +17,7 @@ namespace Interop.TrustedPlatformManager
 
   [Guid("CD594562-3AEB-4DB6-A227-FB70BFDD35B1")]
   [ComImport]
-  [InterfaceType((short)2)]
+  [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
   [TypeLibType((short)4096)]
   public interface IPlatformManagerEvents
   {
@@ -271,7 +271,7 @@ namespace Interop.TrustedPlatformManager
 
   [Guid("FC208201-71B6-4DE2-B47F-1247746E19F1")]
   [ComImport]
-  [InterfaceType((short)1)]
+  [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
   public interface IPlatformManagerExEx2
   {
     [MethodImpl(MethodImplOptions.InternalCall)]
