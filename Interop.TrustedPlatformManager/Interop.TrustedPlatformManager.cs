@@ -48,7 +48,7 @@ namespace Interop.TrustedPlatformManager
     private void Init()
     {
       System.Runtime.InteropServices.ComTypes.IConnectionPoint iConnectionPoint = null;
-      Guid gUID = new Guid(
+      Guid guid = new Guid(
           new Byte[]
               {
                   0x62,
@@ -70,7 +70,7 @@ namespace Interop.TrustedPlatformManager
               });
       // The GUID picks the events connection point from the container passed to the constructor.
       // Init assumes that container is non-null.
-      m_ConnectionPointContainer.FindConnectionPoint(ref gUID, out iConnectionPoint);
+      m_ConnectionPointContainer.FindConnectionPoint(ref guid, out iConnectionPoint);
       m_ConnectionPoint = iConnectionPoint;
       m_aEventSinkHelpers = new System.Collections.ArrayList();
       return;
