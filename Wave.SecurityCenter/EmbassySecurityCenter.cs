@@ -1,6 +1,5 @@
 namespace Wave.SecurityCenter
 {
-//DelegFix step 20
 
     using System;
 	using System.Collections;
@@ -45,7 +44,6 @@ namespace Wave.SecurityCenter
 
 		private const string GTLURL = "http://activate.vendor.example:8080/gtlws/soap/Fulfill";
 
-//DelegFix
 		private const int    WM_KEYDOWN = 0x0100;
 		private const int    WM_KEYUP   = 0x0101;
 
@@ -55,7 +53,6 @@ namespace Wave.SecurityCenter
         #endregion
 
         #region Instance Data
-//DelegFix
 		internal static string m_AssemblyPath;
 		private static int nPluginActiveCount=0;
 		private string ESC_PLUGIN_OUTPUT_FOLDER;
