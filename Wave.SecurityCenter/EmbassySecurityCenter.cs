@@ -180,7 +180,7 @@ namespace Wave.SecurityCenter
 
 			if (_myTitleBar != null)
 			{
-				pictureBox1.BackgroundImage = (Image)_myTitleBar;
+				pictureBox1.BackgroundImage = _myTitleBar;
 			}
 
 			this.Hide();
@@ -648,7 +648,7 @@ namespace Wave.SecurityCenter
 		public bool PreFilterMessage(ref Message m)
 		{
 			// Only the low 16 bits of WParam carry the virtual-key code.
-			Keys keyCode = (Keys) ((int) ((int) m.WParam) & 0xFFFF);
+			Keys keyCode = (Keys) ((int) m.WParam & 0xFFFF);
 
 			// Check to see if we have the F1 key, or the help keystroke
 			if( m.Msg == WM_KEYDOWN && ( keyCode == Keys.F1 || ((int) m.LParam) == 112 ) )
@@ -1149,7 +1149,7 @@ namespace Wave.SecurityCenter
 				for(int i = 0; i < m_plugins.Count; ++i)
 				{
 					Wave.UserInterface.Controls.PluginProperties p = new Wave.UserInterface.Controls.PluginProperties((Wave.UserInterface.Controls.Plugin)(m_plugins[i]));
-					object t = p as object;
+					object t = p;
 					int retVal = m_PluginManager.RegisterPlugin(ref t);
 					// Only -1 from RegisterPlugin excludes a plugin; other values leave it in.
 					if(-1 == retVal)
@@ -1176,7 +1176,7 @@ namespace Wave.SecurityCenter
 				for(int i = 0; i < m_plugins.Count; ++i)
 				{
 					Wave.UserInterface.Controls.PluginProperties p = new Wave.UserInterface.Controls.PluginProperties((Wave.UserInterface.Controls.Plugin)(m_plugins[i]));
-					object t = p as object;
+					object t = p;
 					int retVal = m_PluginManager.IsPluginToBeExcluded(ref t);
 					// Apps can return any value, not just 0 or 1.
 					// We're checking for any non-zero values.
