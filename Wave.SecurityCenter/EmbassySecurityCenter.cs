@@ -651,7 +651,7 @@ namespace Wave.SecurityCenter
 			Keys keyCode = (Keys) ((int) m.WParam & 0xFFFF);
 
 			// Check to see if we have the F1 key, or the help keystroke
-			if( m.Msg == WM_KEYDOWN && ( keyCode == Keys.F1 || ((int) m.LParam) == 112 ) )
+			if( m.Msg == WM_KEYDOWN && ( keyCode == Keys.F1 || ((int) m.LParam) == (int) Keys.F1 ) )
 			{
 				// We have a help request, now we need to get the html file
 				string strHelpFile = Common.GetHelpFile( this.LocRM );
@@ -660,8 +660,7 @@ namespace Wave.SecurityCenter
 				if( "" != strHelpFile )
 				{
 					// Returning true consumes the key, so no control receives it. When GetHelpFile
-					// returns "", the key is passed on. The LParam test compares with 112, the
-					// value of Keys.F1.
+					// returns "", the key is passed on.
 					return true;
 				}
 			}
