@@ -44,15 +44,15 @@ namespace Wave.SecurityCenter
 				SplashScreen.CloseForm();
 				string strURL;
 				string strCabPath;
-				foreach(BrowserTabPage tabPages in m_browser.TabPages)
+				foreach(BrowserTabPage tabPage in m_browser.TabPages)
 				{
 					_Print("ExtractFiles".ToCharArray(),((m_browser.TabPages)).ToString().ToCharArray());
-					if(!tabPages.IsUnzipped)
+					if(!tabPage.IsUnzipped)
 					{
 						// The URL is cut just after the first ".scp", so "C:\p\Foo.scp\index.htm"
 						// gives "C:\p\Foo.scp". If ".scp" is absent, IndexOf is -1 and the length
 						// is 3, giving the first three characters.
-						strURL = tabPages.Url.Substring(0,tabPages.Url.IndexOf(".scp")+4);
+						strURL = tabPage.Url.Substring(0,tabPage.Url.IndexOf(".scp")+4);
 						// The slice from the last backslash keeps that backslash, so an input
 						// location "D:\cabs" and "C:\p\Foo.scp" give "D:\cabs\Foo.scp.cab". With
 						// no backslash, Substring(-1) throws and ends the whole loop through the
@@ -60,7 +60,7 @@ namespace Wave.SecurityCenter
 						strCabPath = m_inputLocation + strURL.Substring((strURL.LastIndexOf("\\")))+".cab";
 						// A page is marked unzipped only when the native unzip succeeded.
 						if (AuthSupportUnZipPlugin((strCabPath + "\0").ToCharArray(),(m_outputLocation + "\0").ToCharArray()) != -1)
-							tabPages.IsUnzipped = true;
+							tabPage.IsUnzipped = true;
 					}
 				}
 			}
