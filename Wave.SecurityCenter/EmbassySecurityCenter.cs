@@ -1,6 +1,5 @@
 namespace Wave.SecurityCenter
 {
-//DelegFix step 20
 
     using System;
 	using System.Collections;
@@ -45,7 +44,6 @@ namespace Wave.SecurityCenter
 
 		private const string GTLURL = "http://activate.vendor.example:8080/gtlws/soap/Fulfill";
 
-//DelegFix
 		private const int    WM_KEYDOWN = 0x0100;
 		private const int    WM_KEYUP   = 0x0101;
 
@@ -55,7 +53,6 @@ namespace Wave.SecurityCenter
         #endregion
 
         #region Instance Data
-//DelegFix
 		internal static string m_AssemblyPath;
 		private static int nPluginActiveCount=0;
 		private string ESC_PLUGIN_OUTPUT_FOLDER;
@@ -183,7 +180,7 @@ namespace Wave.SecurityCenter
 
 			if (_myTitleBar != null)
 			{
-				pictureBox1.BackgroundImage = (Image)_myTitleBar;
+				pictureBox1.BackgroundImage = _myTitleBar;
 			}
 
 			this.Hide();
@@ -651,10 +648,10 @@ namespace Wave.SecurityCenter
 		public bool PreFilterMessage(ref Message m)
 		{
 			// Only the low 16 bits of WParam carry the virtual-key code.
-			Keys keyCode = (Keys) ((int) ((int) m.WParam) & 0xFFFF);
+			Keys keyCode = (Keys) ((int) m.WParam & 0xFFFF);
 
 			// Check to see if we have the F1 key, or the help keystroke
-			if( m.Msg == WM_KEYDOWN && ( keyCode == Keys.F1 || ((int) m.LParam) == 112 ) )
+			if( m.Msg == WM_KEYDOWN && ( keyCode == Keys.F1 || ((int) m.LParam) == (int) Keys.F1 ) )
 			{
 				// We have a help request, now we need to get the html file
 				string strHelpFile = Common.GetHelpFile( this.LocRM );
@@ -663,8 +660,7 @@ namespace Wave.SecurityCenter
 				if( "" != strHelpFile )
 				{
 					// Returning true consumes the key, so no control receives it. When GetHelpFile
-					// returns "", the key is passed on. The LParam test compares with 112, the
-					// value of Keys.F1.
+					// returns "", the key is passed on.
 					return true;
 				}
 			}
@@ -1152,7 +1148,7 @@ namespace Wave.SecurityCenter
 				for(int i = 0; i < m_plugins.Count; ++i)
 				{
 					Wave.UserInterface.Controls.PluginProperties p = new Wave.UserInterface.Controls.PluginProperties((Wave.UserInterface.Controls.Plugin)(m_plugins[i]));
-					object t = p as object;
+					object t = p;
 					int retVal = m_PluginManager.RegisterPlugin(ref t);
 					// Only -1 from RegisterPlugin excludes a plugin; other values leave it in.
 					if(-1 == retVal)
@@ -1179,7 +1175,7 @@ namespace Wave.SecurityCenter
 				for(int i = 0; i < m_plugins.Count; ++i)
 				{
 					Wave.UserInterface.Controls.PluginProperties p = new Wave.UserInterface.Controls.PluginProperties((Wave.UserInterface.Controls.Plugin)(m_plugins[i]));
-					object t = p as object;
+					object t = p;
 					int retVal = m_PluginManager.IsPluginToBeExcluded(ref t);
 					// Apps can return any value, not just 0 or 1.
 					// We're checking for any non-zero values.
