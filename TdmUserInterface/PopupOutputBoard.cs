@@ -66,7 +66,7 @@ namespace TdmUserInterface
         /// <summary>
         /// Shows the matching message and returns true. Returns false for unknown codes so the
         /// caller can show its own. Drive codes are compared after translateErrorCode, while the
-        /// bare hex values are matched as raw codes with no severity or facility bits.
+        /// account and password codes are matched as raw codes with no severity or facility bits.
         /// </summary>
         public Boolean OutputReturnCode(uint retcode)
         {
@@ -76,27 +76,27 @@ namespace TdmUserInterface
                 AppendError(Resource.strErrorUserNotAddedMaxReached);
                 return true;
             }
-            if (retcode == 0x542)
+            if (retcode == (uint)DriveReturnCode.UserNotFound)
             {
                 AppendError(Resource.strErrorNotValidWindowsUser);
                 return true;
             }
-            if (retcode == 0x52D)
+            if (retcode == (uint)DriveReturnCode.PasswordRestriction)
             {
                 AppendError(Resource.strErrorPwdTooSimple);
                 return true;
             }
-            if (retcode == 0x2098)
+            if (retcode == (uint)DriveReturnCode.InsuffAccessRights)
             {
                 AppendError(Resource.strErrorMustBeAdmin);
                 return true;
             }
-            if (retcode == 0x52B)
+            if (retcode == (uint)DriveReturnCode.ERROR_WRONG_PASSWORD)
             {
                 AppendError(Resource.strErrorInvalidWindowsPwd);
                 return true;
             }
-            if (retcode == 0x543)
+            if (retcode == (uint)DriveReturnCode.DomainNotFound)
             {
                 AppendError(Resource.strErrorNotValidDomainUser);
                 return true;
@@ -141,7 +141,7 @@ namespace TdmUserInterface
                 return true;
             }
 
-            if (retcode == 0x52C)
+            if (retcode == (uint)DriveReturnCode.ERROR_ILL_FORMED_PASSWORD)
             {
                 AppendError(Resource.strErrorBadDrivePassword);
                 return true;
