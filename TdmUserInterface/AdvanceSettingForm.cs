@@ -1479,7 +1479,7 @@ namespace TdmUserInterface
         /// </summary>
         protected virtual void showErr(int err)
         {
-            if (1805 == err)
+            if ((int)WinError.ERROR_INVALID_ENVIRONMENT == err)
             {
                 TdmErrorFormWithLink msg = new TdmErrorFormWithLink(Resource.strApplication, Resource.strErrorWinLogonWrong, Resource.strUrlWinLogonError);
                 msg.ShowDialog();

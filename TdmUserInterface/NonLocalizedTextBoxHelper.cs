@@ -264,8 +264,7 @@ namespace TdmUserInterface
 					(LANG_POLISH == prevLayout && !IsLayoutPolish()) ||
 					(LANG_ROMANIAN == prevLayout && !IsLayoutRomanian()))
 				{//changed from one language to another, we don't want this so going back
-					// Flag 1 is KLF_ACTIVATE.
-					LoadKeyboardLayout(prevLayout , 1);
+					LoadKeyboardLayout(prevLayout , KLF_ACTIVATE);
 					return;
 				}
 

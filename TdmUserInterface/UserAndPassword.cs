@@ -33,7 +33,7 @@ namespace TdmUserInterface
 			// MaxLength as it was, even a cap of 8 set by an earlier call.
 			if (scheme == PwdEncScheme.PWD_SCHEME_TORRITIX_SCANCODE)
 			{
-                this.passwordTxt.MaxLength = 8;
+                this.passwordTxt.MaxLength = (int)PasswordLength.TorritixScanCode;
 			}
         }
 

@@ -40,7 +40,7 @@ namespace TdmUserInterface
 			base.setPwdScheme(scheme);
 			if (scheme == PwdEncScheme.PWD_SCHEME_TORRITIX_SCANCODE)
 			{
-				this.confirmTxt.MaxLength = 8;
+				this.confirmTxt.MaxLength = (int)PasswordLength.TorritixScanCode;
 			}
 		}
 

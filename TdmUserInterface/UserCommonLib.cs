@@ -411,8 +411,8 @@ namespace TdmUserInterface
                 // Under the scan-code scheme, both new-password boxes are capped at 8 characters.
                 if (contextDrive.SelectedPasswordEncoding == TdmProxy.PwdEncScheme.PWD_SCHEME_DELL_SCANCODE)
                 {
-                    this.nonLocalizedTextBoxNewPwdConfirm.MaxLength = 8;
-                    this.nonLocalizedTextBoxNewPwd.MaxLength = 8;
+                    this.nonLocalizedTextBoxNewPwdConfirm.MaxLength = (int)PasswordLength.DellScanCode;
+                    this.nonLocalizedTextBoxNewPwd.MaxLength = (int)PasswordLength.DellScanCode;
                 }
 
                 nonLocalizedTextBoxNewPwd.Text = "";
@@ -431,8 +431,8 @@ namespace TdmUserInterface
             userAndPassword1.setPwdScheme(contextDrive.SelectedPasswordEncoding);
             if (contextDrive.SelectedPasswordEncoding == TdmProxy.PwdEncScheme.PWD_SCHEME_DELL_SCANCODE)
             {
-                this.nonLocalizedTextBoxNewPwdConfirm.MaxLength = 8;
-                this.nonLocalizedTextBoxNewPwd.MaxLength = 8;
+                this.nonLocalizedTextBoxNewPwdConfirm.MaxLength = (int)PasswordLength.DellScanCode;
+                this.nonLocalizedTextBoxNewPwd.MaxLength = (int)PasswordLength.DellScanCode;
             }
 
             nonLocalizedTextBoxNewPwd.Text = "";
