@@ -40,13 +40,13 @@ namespace TdmUserInterface
 
         string ProgramFilesDirectory()
         {
-            string iniDirectory = Assembly.GetExecutingAssembly().Location;
-            string iniUserDirectory = iniDirectory.Substring(0, iniDirectory.LastIndexOf('\\'));
-            return iniUserDirectory.Substring(0, iniUserDirectory.LastIndexOf('\\'));
+            string assemblyPath = Assembly.GetExecutingAssembly().Location;
+            string assemblyDirectory = assemblyPath.Substring(0, assemblyPath.LastIndexOf('\\'));
+            return assemblyDirectory.Substring(0, assemblyDirectory.LastIndexOf('\\'));
         }
         string HelpFileName()
         {
-            string ret = ""; ;
+            string ret = "";
 
             string iniFileName = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)
                 + "\\NordaRel\\Trusted Drive\\TdmConfig.ini";
@@ -87,10 +87,10 @@ namespace TdmUserInterface
                 // ret already has the right value
                 if (helpFileName.ToUpper().EndsWith(helpFileExtention.ToUpper()))
                 {
-                    string antlrCultureName = CultureInfo.CurrentCulture.Name.ToLower(); //e.g. returns "en-us"
-                    string localeLangShortname = antlrCultureName.Substring(0, 2);
+                    string cultureName = CultureInfo.CurrentCulture.Name.ToLower(); //e.g. returns "en-us"
+                    string localeLangShortname = cultureName.Substring(0, 2);
                     string helpFileWithoutExtension = helpFileName.Substring(0, helpFileName.Length - helpFileExtention.Length);
-                    string helpFileLocalized = helpFileWithoutExtension + "_" + antlrCultureName + helpFileExtention;
+                    string helpFileLocalized = helpFileWithoutExtension + "_" + cultureName + helpFileExtention;
               
                     if (FileExists(programfile + helpFileLocalized))
                     {
@@ -122,8 +122,8 @@ namespace TdmUserInterface
                     }
                     else if ('p' == localeLangShortname[0] && 't' == localeLangShortname[1])
                     {
-                        string antlrCountry = antlrCultureName.Substring(3, 2);
-                        if ('b' == antlrCountry[0] && 'r' == antlrCountry[1])//Brazil
+                        string country = cultureName.Substring(3, 2);
+                        if ('b' == country[0] && 'r' == country[1])//Brazil
                         {
                             ret = helpFileWithoutExtension + "_" + localeLangShortname + "-BR" + helpFileExtention;
                             if (!FileExists(programfile + ret))
@@ -131,7 +131,7 @@ namespace TdmUserInterface
                                 ret = helpFileWithoutExtension + "_" + localeLangShortname + "-BR" + helpFileExtention;
                             }
                         }
-                        else if ('p' == antlrCountry[0] && 't' == antlrCountry[1])//Portugal
+                        else if ('p' == country[0] && 't' == country[1])//Portugal
                         {
                             ret = helpFileWithoutExtension + "_" + localeLangShortname + "-PT" + helpFileExtention;
                             if (!FileExists(programfile + ret))
@@ -142,8 +142,8 @@ namespace TdmUserInterface
                     }
                     else if ('z' == localeLangShortname[0] && 'h' == localeLangShortname[1])
                     {
-                        string antlrCountry = antlrCultureName.Substring(3, 2);
-                        if ('c' == antlrCountry[0] && 'n' == antlrCountry[1])//PRC
+                        string country = cultureName.Substring(3, 2);
+                        if ('c' == country[0] && 'n' == country[1])//PRC
                         {
                             ret = helpFileWithoutExtension + "_" + localeLangShortname + "-CHS" + helpFileExtention;
                             if (!FileExists(programfile + ret))
@@ -151,10 +151,10 @@ namespace TdmUserInterface
                                 ret = helpFileWithoutExtension + "_" + localeLangShortname + "-CN" + helpFileExtention;
                             }
                         }
-                        else if ('h' == antlrCountry[0] && 'k' == antlrCountry[1]//Hong Kong
-                        || 'm' == antlrCountry[0] && 'o' == antlrCountry[1]//Macao
-                        || 's' == antlrCountry[0] && 'g' == antlrCountry[1]//Singapore
-                        || 't' == antlrCountry[0] && 'w' == antlrCountry[1]//Taiwan
+                        else if ('h' == country[0] && 'k' == country[1]//Hong Kong
+                        || 'm' == country[0] && 'o' == country[1]//Macao
+                        || 's' == country[0] && 'g' == country[1]//Singapore
+                        || 't' == country[0] && 'w' == country[1]//Taiwan
                                )
                         {
                             ret = helpFileWithoutExtension + "_" + localeLangShortname + "-CHT" + helpFileExtention;

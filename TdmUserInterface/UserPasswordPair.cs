@@ -37,7 +37,7 @@ namespace TdmUserInterface
 			UserPasswordPair other = obj as UserPasswordPair;
 			if (other == null)
 			{
-				return false; ;
+				return false;
 			}
 
 			return user.Domain == other.User.Domain && user.Name == other.User.Name;
