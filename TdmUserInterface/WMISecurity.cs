@@ -226,9 +226,9 @@ namespace TdmUserInterface
         public string GetUserSID(string userName, string domainName)
         {
             string sid;
-            string SIDtype;
-            short referencedDomainNameLen;
-            SecurityInterop.LookupAccountName(null, domainName + @"\" + userName, out sid, out SIDtype, out referencedDomainNameLen);
+            string accountDomain;
+            short accountType;
+            SecurityInterop.LookupAccountName(null, domainName + @"\" + userName, out sid, out accountDomain, out accountType);
             return sid;
         }
 
