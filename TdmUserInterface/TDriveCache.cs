@@ -28,7 +28,7 @@ namespace TdmUserInterface
             this.cacheReg = "SOFTWARE\\NordaRel\\Trusted Drive Manager\\Cache\\PhysicalDrive\\" + signature;
         }
 
-        static private ManagementObjectCollection GetMagagmentObjectCollection(string sqlQuery, int timeoutsec)
+        static private ManagementObjectCollection GetManagementObjectCollection(string sqlQuery, int timeoutsec)
         {
             ManagementPath p = new ManagementPath();
             p.NamespacePath = wmiNamespace;
@@ -75,7 +75,7 @@ namespace TdmUserInterface
                 List<string> allCacheDriveSignatures = new List<string>();
                 allCacheDriveSignatures.AddRange(cacheDriveSignatures);
 
-                ManagementObjectCollection diskDrive = GetMagagmentObjectCollection(wqlDiskQuery, 50);
+                ManagementObjectCollection diskDrive = GetManagementObjectCollection(wqlDiskQuery, 50);
                 if (diskDrive == null || diskDrive.Count == 0)
                 {
                     return new TDriveCache[0];
@@ -104,11 +104,11 @@ namespace TdmUserInterface
                     }
                     signature = signature.Replace('\\', '_');
                     signature = signature.Replace(' ', '_');
-                    foreach (String url in allCacheDriveSignatures)
+                    foreach (String cacheSignature in allCacheDriveSignatures)
                     {
-                        if (url.IndexOf(signature, StringComparison.OrdinalIgnoreCase) == 0)
+                        if (cacheSignature.IndexOf(signature, StringComparison.OrdinalIgnoreCase) == 0)
                         {
-                            listTTDriveCache.Add(new TDriveCache(url, mo["DeviceID"].ToString()));
+                            listTTDriveCache.Add(new TDriveCache(cacheSignature, mo["DeviceID"].ToString()));
                             break;
                         }
                     }
@@ -259,7 +259,7 @@ namespace TdmUserInterface
             get
             {
                 RegKey CacheDrive = RegKey.OpenRegKey(RegKey.RootType.LocalMachine, this.cacheReg, false);
-                return ((int)CacheDrive.GetValue("Initialize", (int)0)) == (int)1;
+                return ((int)CacheDrive.GetValue("Initialize", 0)) == 1;
             }
         }
 
@@ -268,7 +268,7 @@ namespace TdmUserInterface
             get
             {
                 RegKey CacheDrive = RegKey.OpenRegKey(RegKey.RootType.LocalMachine, this.cacheReg, false);
-                return ((int)CacheDrive.GetValue("Security", (int)0)) == (int)1;
+                return ((int)CacheDrive.GetValue("Security", 0)) == 1;
             }
         }
 
@@ -277,7 +277,7 @@ namespace TdmUserInterface
             get
             {
                 RegKey CacheDrive = RegKey.OpenRegKey(RegKey.RootType.LocalMachine, this.cacheReg, false);
-                return ((int)CacheDrive.GetValue("Locking", (int)0)) == (int)1;
+                return ((int)CacheDrive.GetValue("Locking", 0)) == 1;
             }
         }
 
@@ -286,7 +286,7 @@ namespace TdmUserInterface
             get
             {
                 RegKey CacheDrive = RegKey.OpenRegKey(RegKey.RootType.LocalMachine, this.cacheReg, false);
-                return ((int)CacheDrive.GetValue("RemoteManage", (int)0)) == (int)1;
+                return ((int)CacheDrive.GetValue("RemoteManage", 0)) == 1;
             }
         }
 
@@ -295,7 +295,7 @@ namespace TdmUserInterface
             get
             {
                 RegKey CacheDrive = RegKey.OpenRegKey(RegKey.RootType.LocalMachine, this.cacheReg, false);
-                return ((int)CacheDrive.GetValue("RecoveryUser", (int)0)) == (int)1;
+                return ((int)CacheDrive.GetValue("RecoveryUser", 0)) == 1;
             }
         }
 
