@@ -263,8 +263,7 @@ namespace TdmUserInterface
         private string GenerateRandomPasswordByFilter()
         {
             PasswordGenerator pg = new PasswordGenerator();
-            string password = pg.GetPassword();
-            return password;
+            return pg.GetPassword();
         }
 
         private string GenerateRandomPassword(PwdEncScheme pwdEncScheme)

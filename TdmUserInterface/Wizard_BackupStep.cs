@@ -209,8 +209,7 @@ namespace TdmUserInterface
                     object keyboardLayout = keyboardObject["layout"];
                     if (keyboardLayout != null)
                     {
-                        string layout = keyboardLayout.ToString();
-                        return layout;
+                        return keyboardLayout.ToString();
                     }
                 }
             }

@@ -495,8 +495,7 @@ namespace TdmUserInterface {
 
 		public string currentUser() {
 			using (WaveTrace __trace = new WaveTrace("TDMUI::JScriptTunnel::currentUser")) {
-				string ret = UserAccount.getCurrent().Name;
-				return ret;
+				return UserAccount.getCurrent().Name;
 			}
 		}
 
