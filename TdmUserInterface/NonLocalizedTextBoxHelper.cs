@@ -81,116 +81,97 @@ namespace TdmUserInterface
 
 		public static bool IsLayoutEnglish()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_EN_US);
+			return (GetCurrentLayoutName() == LANG_EN_US);
 		}
 
 		public static bool IsLayoutFrench()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_FRENCH);
+			return (GetCurrentLayoutName() == LANG_FRENCH);
 		}
 
 		public static bool IsLayoutGerman()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_GERMAN);
+			return (GetCurrentLayoutName() == LANG_GERMAN);
 		}
 
 		public static bool IsLayoutSpanish()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_SPANISH);
+			return (GetCurrentLayoutName() == LANG_SPANISH);
 		}
 
 		public static bool IsLayoutIrish()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_IRISH);
+			return (GetCurrentLayoutName() == LANG_IRISH);
 		}
 
 		public static bool IsLayoutBritish()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_BRITISH);
+			return (GetCurrentLayoutName() == LANG_BRITISH);
 		}
 
 		public static bool IsLayoutItalian()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_ITALIAN);
+			return (GetCurrentLayoutName() == LANG_ITALIAN);
 		}
 
 		public static bool IsLayoutDanish()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_DANISH);
+			return (GetCurrentLayoutName() == LANG_DANISH);
 		}
 
 		public static bool IsLayoutDutch()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_DUTCH);
+			return (GetCurrentLayoutName() == LANG_DUTCH);
 		}
 
 		public static bool IsLayoutFinish()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_FINISH);
+			return (GetCurrentLayoutName() == LANG_FINISH);
 		}
 
 		public static bool IsLayoutNorwegian()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_NORWEGIAN);
+			return (GetCurrentLayoutName() == LANG_NORWEGIAN);
 		}
 
 		public static bool IsLayoutPortugueseBR()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_PORTUGUESE_BR);
+			return (GetCurrentLayoutName() == LANG_PORTUGUESE_BR);
 		}
 
 		public static bool IsLayoutPortuguesePT()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_PORTUGUESE_PT);
+			return (GetCurrentLayoutName() == LANG_PORTUGUESE_PT);
 		}
 
 		public static bool IsLayoutSwedish()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_SWEDISH);
+			return (GetCurrentLayoutName() == LANG_SWEDISH);
 		}
 
 		public static bool IsLayoutTurkishQ()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_TURKISH_Q);
+			return (GetCurrentLayoutName() == LANG_TURKISH_Q);
 		}
 
 		public static bool IsLayoutCzech()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_CZECH);
+			return (GetCurrentLayoutName() == LANG_CZECH);
 		}
 
 		public static bool IsLayoutHungarian()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_HUNGARIAN);
+			return (GetCurrentLayoutName() == LANG_HUNGARIAN);
 		}
 
 		public static bool IsLayoutPolish()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_POLISH);
+			return (GetCurrentLayoutName() == LANG_POLISH);
 		}
 
 		public static bool IsLayoutRomanian()
 		{
-			string cl = GetCurrentLayoutName();
-			return (cl == LANG_ROMANIAN);
+			return (GetCurrentLayoutName() == LANG_ROMANIAN);
 		}
 
 		
