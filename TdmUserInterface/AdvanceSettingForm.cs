@@ -943,9 +943,9 @@ namespace TdmUserInterface
             {
                 // Background thread, so an open worker does not keep the process alive after the
                 // form closes.
-                Thread p = new Thread(new ThreadStart(this.FillUserInfo));
-                p.IsBackground = true;
-                p.Start();
+                Thread fillThread = new Thread(new ThreadStart(this.FillUserInfo));
+                fillThread.IsBackground = true;
+                fillThread.Start();
                 Application.DoEvents();
             }
         }
@@ -1385,7 +1385,7 @@ namespace TdmUserInterface
         /// </summary>
         protected virtual bool isAdmin(TdmProxy.UserAccount account)
         {
-            bool dirtyAdmin = false;
+            bool found = false;
             account.makeSidValid();
             if (null != admins)
             {
@@ -1394,13 +1394,13 @@ namespace TdmUserInterface
                     admin.makeSidValid();
                     if (admin.Sid.Equals(account.Sid))
                     {
-                            dirtyAdmin = true;
+                            found = true;
                         break;
                     }
                 }
             }
 
-            return dirtyAdmin;
+            return found;
         }
 
         /// <summary>

@@ -195,12 +195,12 @@ namespace TdmUserInterface {
 					}
 
 					UserAccount currentUser = UserAccount.getCurrent();
-					UserAccount[] admlist;
+					UserAccount[] accounts;
 
 					// as an admin
-					drive.GetUsers(AcccountType.Admin, out admlist);
-					if (null != admlist) {
-						foreach (UserAccount ua in admlist) {
+					drive.GetUsers(AcccountType.Admin, out accounts);
+					if (null != accounts) {
+						foreach (UserAccount ua in accounts) {
 							if (((ua.Name.ToLower() == currentUser.Name.ToLower()) && (ua.Domain.ToLower() == currentUser.Domain.ToLower())) ||
 								(0 < ua.Sid.Length && ua.Sid == currentUser.Sid)) {
 								enrolled = true;
@@ -209,9 +209,9 @@ namespace TdmUserInterface {
 						}
 					}
 					// as an user
-					drive.GetUsers(AcccountType.User, out admlist);
-					if (null != admlist) {
-						foreach (UserAccount ua in admlist) {
+					drive.GetUsers(AcccountType.User, out accounts);
+					if (null != accounts) {
+						foreach (UserAccount ua in accounts) {
 							if (((ua.Name.ToLower() == currentUser.Name.ToLower()) && (ua.Domain.ToLower() == currentUser.Domain.ToLower())) ||
 								(0 < ua.Sid.Length && ua.Sid == currentUser.Sid)) {
 								enrolled = true;
@@ -234,14 +234,14 @@ namespace TdmUserInterface {
 				try {
 					refreshDrives();
 					TDriveCache[] drvs = TDriveCache.GetCacheDrives();
-					List<TDriveCache> lked = new List<TDriveCache>();
+					List<TDriveCache> lockedDrives = new List<TDriveCache>();
 
 					foreach (TDriveCache drv in drvs) {
 						if (drv.Locked) {
-							lked.Add(drv);
+							lockedDrives.Add(drv);
 						} 
 					}
-					foreach(TDriveCache drv in lked) {
+					foreach(TDriveCache drv in lockedDrives) {
 						unlock(drv.Serial);
 					}
 				} catch (System.Runtime.Remoting.RemotingException rex) {
