@@ -411,12 +411,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::Initialize - ENTER"))
 			{
 				if (admin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 
 				// This call to makeSidValid passes no drive, unlike most other operations, which
@@ -462,12 +462,12 @@ namespace TdmProxy
 			// array.
 			outputRecoveryBlob = new Wave_FDEInfo[0];
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::InitializeSuper - ENTER"))
 			{
 				if (admin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 
 				DriveReturnCode hret = admin.makeSidValid();
@@ -508,7 +508,7 @@ namespace TdmProxy
 			}
 			challenge = "";
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::RequestSuperChallenge - ENTER"))
 			{
@@ -527,7 +527,7 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::ValidateSuperResponse - ENTER"))
 			{
@@ -543,12 +543,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::Uninitialize - ENTER"))
 			{
 				if (admin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				// On success clearUpdate also drops the partner set, unlike operations that only
 				// null mObject and mOptions.
@@ -574,12 +574,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::EnableSecurity - ENTER"))
 			{
 				if (admin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS) {
@@ -606,13 +606,13 @@ namespace TdmProxy
 			}
 			if (mObject == null)
 			{
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::EnableSecurity - ENTER"))
 			{
 				if (admin == null)
 				{
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS)
@@ -643,7 +643,7 @@ namespace TdmProxy
 			}
 			if (mObject == null)
 			{
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::GetMBRVersion - ENTER"))
 			{
@@ -668,13 +668,13 @@ namespace TdmProxy
 			}
 			if (mObject == null)
 			{
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::GetRecoveryName - ENTER"))
 			{
 				if (admin == null)
 				{
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS)
@@ -703,13 +703,13 @@ namespace TdmProxy
 			}
 			if (mObject == null)
 			{
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::GetRecoveryPassword - ENTER"))
 			{
 				if (admin == null)
 				{
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS)
@@ -757,12 +757,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::DisableSecurity - ENTER"))
 			{
 				if (admin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS) {
@@ -786,12 +786,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::Erase - ENTER"))
 			{
 				if (admin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS) {
@@ -810,12 +810,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::AddUser - ENTER"))
 			{
 				if (admin == null || newUser == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 
 				// PasswordExpires is saved before makeSidValid and restored after, so resolving
@@ -854,12 +854,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::DeleteUser - ENTER"))
 			{
 				if (admin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS) {
@@ -886,12 +886,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::ChangePassword - ENTER"))
 			{
 				if (admin == null || user == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS) {
@@ -916,12 +916,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::ChangeAdminAccount - ENTER"))
 			{
 				if (admin == null || newAdmin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS) {
@@ -946,12 +946,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::ValidateUser - ENTER"))
 			{
 				if (user == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = user.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS) {
@@ -971,12 +971,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::Unlock - ENTER"))
 			{
 				if (user == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
                 DriveReturnCode hret = user.makeSidValid(this);
                 if (hret != DriveReturnCode.SUCCESS)
@@ -997,12 +997,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::Unlock - ENTER"))
 			{
 				if (user == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = user.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS) {
@@ -1028,7 +1028,7 @@ namespace TdmProxy
 			}
 			users = new UserAccount[0];
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::GetUsers - ENTER"))
 			{
@@ -1138,7 +1138,7 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				error_code = 1335u;
+				error_code = (uint)DriveReturnCode.DriveNotFound;
                 return PrebootState.UNKNOWN_STATE;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::PrebootPending - ENTER"))
@@ -1165,12 +1165,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::UpdateMBR - ENTER"))
 			{
 				if (admin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				ManagementBaseObject inParams = mObject.GetMethodParameters("UpdateMBR");
 				inParams["admin"] = admin.getWin32UserAccount();
