@@ -175,7 +175,7 @@ namespace TdmProxy
 				if (mObject == null) {
 					refresh();
 				}
-				drivePartners = (string)mObject["DrivePartners"].ToString();
+				drivePartners = mObject["DrivePartners"].ToString();
 				if (drivePartners == "") {
 					return partners;
 				}
@@ -284,8 +284,7 @@ namespace TdmProxy
 				if (mObject == null) {
 					refresh();
 				}
-				uint ui = (uint)mObject["SupportedPasswordEncoding"];
-				return (PwdEncScheme)ui;
+				return (PwdEncScheme)(uint)mObject["SupportedPasswordEncoding"];
 			}
 		}
 
@@ -294,8 +293,7 @@ namespace TdmProxy
 				if (mObject == null) {
 					refresh();
 				}
-				uint ui = (uint)mObject["SelectedPasswordEncoding"];
-				return (PwdEncScheme)ui;
+				return (PwdEncScheme)(uint)mObject["SelectedPasswordEncoding"];
 			}
 		}
 
@@ -304,8 +302,7 @@ namespace TdmProxy
 				if (mObject == null) {
 					refresh();
 				}
-				uint ui = (uint)mObject["DriveType"];
-				return (DriveInstType)ui;
+				return (DriveInstType)(uint)mObject["DriveType"];
 			}
 		}
 
@@ -439,7 +436,7 @@ namespace TdmProxy
 				inParams["password"] = password;
 				// With s3Support the drive's own supported encoding is passed through; otherwise
 				// encoding 0 is sent.
-				inParams["EncodingScheme"] = s3Support ? (uint)(uint)mObject["SupportedPasswordEncoding"] : 0;
+				inParams["EncodingScheme"] = s3Support ? (uint)mObject["SupportedPasswordEncoding"] : 0;
 				inParams["partners"] = partners;
 				ManagementBaseObject outParams = InvokeMethod("Initialize", inParams);
 				uint uretcode = (uint)outParams["ReturnValue"];
@@ -488,10 +485,10 @@ namespace TdmProxy
 					int i = 0;
 					foreach (ManagementBaseObject mbo in tmpRecoveryBlob) {
 						outputRecoveryBlob[i] = new Wave_FDEInfo();
-						outputRecoveryBlob[i].Model           = (string)mbo["Model"].ToString();
-						outputRecoveryBlob[i].Serial          = (string)mbo["Serial"].ToString();
-						outputRecoveryBlob[i].StringData1     = (string)mbo["StringData1"].ToString();
-						outputRecoveryBlob[i].StringData2     = (string)mbo["StringData2"].ToString();
+						outputRecoveryBlob[i].Model           = mbo["Model"].ToString();
+						outputRecoveryBlob[i].Serial          = mbo["Serial"].ToString();
+						outputRecoveryBlob[i].StringData1     = mbo["StringData1"].ToString();
+						outputRecoveryBlob[i].StringData2     = mbo["StringData2"].ToString();
 						outputRecoveryBlob[i].Status          = (uint)mbo["Status"];
 						outputRecoveryBlob[i].BinaryData      = (byte[]) mbo["BinaryData"];
 						i++;
