@@ -1148,7 +1148,7 @@ namespace TdmProxy
 				if (error_code == DRIVE_MANAGER_RETURN_CODE.SUCCESS) {
 					// Any attribute other than 1 maps to state 0; failure leaves UNKNOWN_STATE
 					// with the code in error_code.
-					state = (PrebootState)((uint)outParams["attribute"] == 1 ? 1 : 0);
+					state = (uint)outParams["attribute"] == 1 ? PrebootState.UPDATE_PENDING : PrebootState.NO_UPDATE;
 				}
 				return state;
 			}
