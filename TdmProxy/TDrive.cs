@@ -1189,13 +1189,13 @@ namespace TdmProxy
 				{
 					if (enable)
 					{
-						RegKey key1 = RegKey.OpenRegKey(RegKey.RootType.ClassesRoot, "CLSID\\{5E656A7A-6072-4b09-9417-A278BD2C1432}\\InProcServer32", false);
-						if (key1 == null)
+						RegKey serverKey = RegKey.OpenRegKey(RegKey.RootType.ClassesRoot, "CLSID\\{5E656A7A-6072-4b09-9417-A278BD2C1432}\\InProcServer32", false);
+						if (serverKey == null)
 							return;
 						// The reminder path is the directory of the registered in-process server
 						// plus TdmPbUpdate.exe; if that class id is not registered, nothing is
 						// written. Every error is swallowed.
-						string uiDll = Path.GetDirectoryName(key1.GetValue((string)null).ToString());
+						string uiDll = Path.GetDirectoryName(serverKey.GetValue((string)null).ToString());
 						uiDll += Path.DirectorySeparatorChar + "TdmPbUpdate.exe";
 						key.SetValue("PrebootUpdateReminder", uiDll);
 					}
