@@ -30,14 +30,13 @@ namespace TdmProxy
         public bool PasswordExpires
         {
             get { return Convert.ToBoolean(userAccount["PasswordExpires"]); }
-            set { userAccount["PasswordExpires"] = (bool)value; }
+            set { userAccount["PasswordExpires"] = value; }
         }
 
         public static UserAccount getCurrent()
         {
             WindowsPrincipal currentPrincipal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
-            UserAccount ua = new UserAccount(currentPrincipal.Identity.Name);
-            return ua;
+            return new UserAccount(currentPrincipal.Identity.Name);
         }
         /// <summary>
         /// Builds an unbound Win32_UserAccount instance with every property preset, so the getters
@@ -340,18 +339,18 @@ namespace TdmProxy
         /// </summary>
         private void setProperty(DirectoryEntry de)
         {
-            DirectoryEntry de1 = null;
+            DirectoryEntry parent = null;
             try
             {
-                de1 = de.Parent;
-                userAccount["Domain"] = de1.Name;
+                parent = de.Parent;
+                userAccount["Domain"] = parent.Name;
             }
             catch (Exception)
             {
             }
             finally
             {
-                if (de1 != null) de1.Dispose();
+                if (parent != null) parent.Dispose();
             }
             PropertyCollection props = de.Properties;
             object objectSid = props["objectSid"].Value;
@@ -369,8 +368,7 @@ namespace TdmProxy
 
         private DirectoryEntry GetDirectoryEntry()
         {
-            DirectoryEntry de = new DirectoryEntry("WinNT://" + this.Domain + "/" + this.Name);
-            return de;
+            return new DirectoryEntry("WinNT://" + this.Domain + "/" + this.Name);
         }
 
         private bool checkAndUpdateUser()
