@@ -112,7 +112,7 @@ namespace TdmUtil
             // Real Json null is lower-case null
             string result = sb.ToString().Trim();
             if (result == "null")
-                return (PjsonNull)PjsonObj.NULL;
+                return PjsonObj.NULL;
             else
                 throw new PjsonException("Null decoding error");
 

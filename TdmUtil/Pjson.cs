@@ -73,14 +73,12 @@ namespace TdmUtil
         /// </summary>
         public PjsonArray getJArr(object key)
         {
-            PjsonArray arr = this.getObj(key) as PjsonArray;
-            return arr;            
+            return this.getObj(key) as PjsonArray;
         }
 
         public PjsonObj getJObj(object key)
         {
-            PjsonObj obj = this.getObj(key) as PjsonObj;
-            return obj;
+            return this.getObj(key) as PjsonObj;
         }
 
         /// <summary>

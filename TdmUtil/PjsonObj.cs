@@ -114,7 +114,7 @@ namespace TdmUtil
             }
             else if (val is PjsonImmutable)
             {
-                PutIntern(key, (PjsonImmutable)val);
+                PutIntern(key, val);
             }
             else if (val is PjsonObj)
             {
