@@ -17,9 +17,9 @@ namespace TdmUtil
             this.service = null;
         }
 
-        public Pjson(PjsonService head)
+        public Pjson(PjsonService service)
         {
-            this.service = head;
+            this.service = service;
         }
 
         // abstract functions

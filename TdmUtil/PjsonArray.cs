@@ -9,7 +9,7 @@ namespace TdmUtil {
 	public class PjsonArray : Pjson {
 
 		ArrayList content = new ArrayList();
-		public PjsonArray(PjsonService head) : base(head) {
+		public PjsonArray(PjsonService service) : base(service) {
 		}
 
 		// can add undigested parameter

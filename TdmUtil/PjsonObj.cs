@@ -31,8 +31,8 @@ namespace TdmUtil
             return this.keyList.Count;
         }
 
-        public PjsonObj(PjsonService head)
-            : base(head)
+        public PjsonObj(PjsonService service)
+            : base(service)
         {
         }
 
