@@ -60,11 +60,11 @@ namespace PwdGenerator
 					// maximum once every minimum is met.
 					if (digitCharCount < mParam.minDigitChar || (digitCharCount < mParam.maxDigitChar && PasswordStatus.NoCompliedButMeetAllMinRequirement == status))
 					{
-						if (instanceCounts[ch - 32] < mParam.maxInstance)
+						if (instanceCounts[ch - firstChar] < mParam.maxInstance)
 						{
 							password.Append(ch);
 							digitCharCount++;
-							instanceCounts[ch - 32]++;
+							instanceCounts[ch - firstChar]++;
 							UpdatePasswordStatus();
 						}
 					}
@@ -77,11 +77,11 @@ namespace PwdGenerator
 					{
 						if (upperCaseCharCount < mParam.minUpperCaseChar || (upperCaseCharCount < mParam.maxUpperCaseChar && PasswordStatus.NoCompliedButMeetAllMinRequirement == status))
 						{
-							if (instanceCounts[ch - 32] < mParam.maxInstance)
+							if (instanceCounts[ch - firstChar] < mParam.maxInstance)
 							{
 								password.Append(ch);
 								upperCaseCharCount++;
-								instanceCounts[ch - 32]++;
+								instanceCounts[ch - firstChar]++;
 								UpdatePasswordStatus();
 							}
 						}
@@ -89,10 +89,10 @@ namespace PwdGenerator
 					else
 					{
 						// And the input char is a lower letter
-						if (PasswordStatus.NoCompliedButMeetAllMinRequirement == status && instanceCounts[ch - 32] < mParam.maxInstance)
+						if (PasswordStatus.NoCompliedButMeetAllMinRequirement == status && instanceCounts[ch - firstChar] < mParam.maxInstance)
 						{
 							password.Append(ch);
-							instanceCounts[ch - 32]++;
+							instanceCounts[ch - firstChar]++;
 							UpdatePasswordStatus();
 						}
 					}
@@ -106,11 +106,11 @@ namespace PwdGenerator
 				{
 					if (nonAlaphNumericCharCount < mParam.minNonAlaphaNumericChar || (nonAlaphNumericCharCount < mParam.maxNonAlaphaNumericChar && PasswordStatus.NoCompliedButMeetAllMinRequirement == status))
 					{
-						if (instanceCounts[ch - 32] < mParam.maxInstance)
+						if (instanceCounts[ch - firstChar] < mParam.maxInstance)
 						{
 							password.Append(ch);
 							nonAlaphNumericCharCount++;
-							instanceCounts[ch - 32]++;
+							instanceCounts[ch - firstChar]++;
 							UpdatePasswordStatus();
 						}
 					}
@@ -199,10 +199,10 @@ namespace PwdGenerator
 						// The pick comes from the letter's code: 'a' (97) with three allowed chars
 						// gives index 97 % 3 = 1.
 						char nonAlphaChar = mParam.allowedNonAlphaNumericChars[password[i] % mParam.allowedNonAlphaNumericChars.Length];
-						if (instanceCounts[nonAlphaChar - 32] < mParam.maxInstance)
+						if (instanceCounts[nonAlphaChar - firstChar] < mParam.maxInstance)
 						{
 							password[i] = nonAlphaChar;
-							instanceCounts[nonAlphaChar - 32]++;
+							instanceCounts[nonAlphaChar - firstChar]++;
 							UpdatePasswordStatus();
 							if (status == PasswordStatus.Complied)
 							{
@@ -212,7 +212,7 @@ namespace PwdGenerator
 						else // the nonAlphaChar's instance count would be bigger then max instance
 						{
 							int j = 0;
-							while (j < mParam.allowedNonAlphaNumericChars.Length && instanceCounts[mParam.allowedNonAlphaNumericChars[j] - 32] > mParam.maxInstance)
+							while (j < mParam.allowedNonAlphaNumericChars.Length && instanceCounts[mParam.allowedNonAlphaNumericChars[j] - firstChar] > mParam.maxInstance)
 							{
 								j++;
 							}
@@ -221,7 +221,7 @@ namespace PwdGenerator
 								return false;
 							}
 							password[i] = mParam.allowedNonAlphaNumericChars[j];
-							instanceCounts[mParam.allowedNonAlphaNumericChars[j] - 32]++;
+							instanceCounts[mParam.allowedNonAlphaNumericChars[j] - firstChar]++;
 							UpdatePasswordStatus();
 							if (status == PasswordStatus.Complied)
 							{
@@ -233,10 +233,10 @@ namespace PwdGenerator
 					{
 						// The digit comes from the letter's code: 'a' (97) gives '0' + 7 = '7'.
 						char digitChar = (char)(48 + password[i] % 10);
-						if (instanceCounts[digitChar - 32] < mParam.maxInstance)
+						if (instanceCounts[digitChar - firstChar] < mParam.maxInstance)
 						{
 							password[i] = digitChar;
-							instanceCounts[digitChar - 32]++;
+							instanceCounts[digitChar - firstChar]++;
 							UpdatePasswordStatus();
 							if (status == PasswordStatus.Complied)
 							{
@@ -246,7 +246,7 @@ namespace PwdGenerator
 						else
 						{
 							int j = 0;
-							while (j < 10 && (instanceCounts[j + 48 - 32] > mParam.maxInstance && mParam.excludsiveChars.IndexOf((char)(j + 48)) != -1))
+							while (j < 10 && (instanceCounts[j + 48 - firstChar] > mParam.maxInstance && mParam.excludsiveChars.IndexOf((char)(j + 48)) != -1))
 							{
 								j++;
 							}
@@ -255,7 +255,7 @@ namespace PwdGenerator
 								return false;
 							}
 							password[i] = (char)(j + 48);
-							instanceCounts[j + 48 - 32]++;
+							instanceCounts[j + 48 - firstChar]++;
 							UpdatePasswordStatus();
 							if (status == PasswordStatus.Complied)
 							{
@@ -265,11 +265,11 @@ namespace PwdGenerator
 					}
 					else if (upperCaseCharCount < mParam.minUpperCaseChar)
 					{
-						if (instanceCounts[char.ToUpper(password[i]) - 32] < mParam.maxInstance)
+						if (instanceCounts[char.ToUpper(password[i]) - firstChar] < mParam.maxInstance)
 						{
 							password[i] = char.ToUpper(password[i]);
 						}
-						instanceCounts[password[i] - 32]++;
+						instanceCounts[password[i] - firstChar]++;
 						UpdatePasswordStatus();
 						if (status == PasswordStatus.Complied)
 						{
@@ -279,7 +279,7 @@ namespace PwdGenerator
 					else
 					{
 						int j = 0;
-						while (j < 26 && (instanceCounts[j + 65 - 32] > mParam.maxInstance && mParam.excludsiveChars.IndexOf((char)(j + 65)) != -1))
+						while (j < 26 && (instanceCounts[j + 65 - firstChar] > mParam.maxInstance && mParam.excludsiveChars.IndexOf((char)(j + 65)) != -1))
 						{
 							j++;
 						}
@@ -288,7 +288,7 @@ namespace PwdGenerator
 							return false;
 						}
 						password[i] = (char)(j + 65);
-						instanceCounts[j + 65 - 32]++;
+						instanceCounts[j + 65 - firstChar]++;
 						UpdatePasswordStatus();
 						if (status == PasswordStatus.Complied)
 						{
