@@ -50,9 +50,9 @@ namespace TdmProxy
                 // Bounds the class fetch at 50 seconds so a slow WMI service does not hang the
                 // constructor.
                 prefetchOptions.Timeout = TimeSpan.FromSeconds(50);
-                ManagementClass scope = new ManagementClass("\\root\\CIMV2", "Win32_UserAccount", prefetchOptions);
+                ManagementClass userClass = new ManagementClass("\\root\\CIMV2", "Win32_UserAccount", prefetchOptions);
 
-                userAccount = scope.CreateInstance();
+                userAccount = userClass.CreateInstance();
 
                 userAccount["Name"] = "";
                 userAccount["Domain"] = "";
