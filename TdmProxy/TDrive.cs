@@ -175,7 +175,7 @@ namespace TdmProxy
 				if (mObject == null) {
 					refresh();
 				}
-				drivePartners = (string)mObject["DrivePartners"].ToString();
+				drivePartners = mObject["DrivePartners"].ToString();
 				if (drivePartners == "") {
 					return partners;
 				}
@@ -284,8 +284,7 @@ namespace TdmProxy
 				if (mObject == null) {
 					refresh();
 				}
-				uint ui = (uint)mObject["SupportedPasswordEncoding"];
-				return (PwdEncScheme)ui;
+				return (PwdEncScheme)(uint)mObject["SupportedPasswordEncoding"];
 			}
 		}
 
@@ -294,8 +293,7 @@ namespace TdmProxy
 				if (mObject == null) {
 					refresh();
 				}
-				uint ui = (uint)mObject["SelectedPasswordEncoding"];
-				return (PwdEncScheme)ui;
+				return (PwdEncScheme)(uint)mObject["SelectedPasswordEncoding"];
 			}
 		}
 
@@ -304,8 +302,7 @@ namespace TdmProxy
 				if (mObject == null) {
 					refresh();
 				}
-				uint ui = (uint)mObject["DriveType"];
-				return (DriveInstType)ui;
+				return (DriveInstType)(uint)mObject["DriveType"];
 			}
 		}
 
@@ -411,12 +408,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::Initialize - ENTER"))
 			{
 				if (admin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 
 				// This call to makeSidValid passes no drive, unlike most other operations, which
@@ -439,7 +436,7 @@ namespace TdmProxy
 				inParams["password"] = password;
 				// With s3Support the drive's own supported encoding is passed through; otherwise
 				// encoding 0 is sent.
-				inParams["EncodingScheme"] = s3Support ? (uint)(uint)mObject["SupportedPasswordEncoding"] : 0;
+				inParams["EncodingScheme"] = s3Support ? (uint)mObject["SupportedPasswordEncoding"] : 0;
 				inParams["partners"] = partners;
 				ManagementBaseObject outParams = InvokeMethod("Initialize", inParams);
 				uint uretcode = (uint)outParams["ReturnValue"];
@@ -462,12 +459,12 @@ namespace TdmProxy
 			// array.
 			outputRecoveryBlob = new Wave_FDEInfo[0];
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::InitializeSuper - ENTER"))
 			{
 				if (admin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 
 				DriveReturnCode hret = admin.makeSidValid();
@@ -488,10 +485,10 @@ namespace TdmProxy
 					int i = 0;
 					foreach (ManagementBaseObject mbo in tmpRecoveryBlob) {
 						outputRecoveryBlob[i] = new Wave_FDEInfo();
-						outputRecoveryBlob[i].Model           = (string)mbo["Model"].ToString();
-						outputRecoveryBlob[i].Serial          = (string)mbo["Serial"].ToString();
-						outputRecoveryBlob[i].StringData1     = (string)mbo["StringData1"].ToString();
-						outputRecoveryBlob[i].StringData2     = (string)mbo["StringData2"].ToString();
+						outputRecoveryBlob[i].Model           = mbo["Model"].ToString();
+						outputRecoveryBlob[i].Serial          = mbo["Serial"].ToString();
+						outputRecoveryBlob[i].StringData1     = mbo["StringData1"].ToString();
+						outputRecoveryBlob[i].StringData2     = mbo["StringData2"].ToString();
 						outputRecoveryBlob[i].Status          = (uint)mbo["Status"];
 						outputRecoveryBlob[i].BinaryData      = (byte[]) mbo["BinaryData"];
 						i++;
@@ -508,7 +505,7 @@ namespace TdmProxy
 			}
 			challenge = "";
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::RequestSuperChallenge - ENTER"))
 			{
@@ -527,7 +524,7 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::ValidateSuperResponse - ENTER"))
 			{
@@ -543,12 +540,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::Uninitialize - ENTER"))
 			{
 				if (admin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				// On success clearUpdate also drops the partner set, unlike operations that only
 				// null mObject and mOptions.
@@ -574,12 +571,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::EnableSecurity - ENTER"))
 			{
 				if (admin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS) {
@@ -606,13 +603,13 @@ namespace TdmProxy
 			}
 			if (mObject == null)
 			{
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::EnableSecurity - ENTER"))
 			{
 				if (admin == null)
 				{
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS)
@@ -643,7 +640,7 @@ namespace TdmProxy
 			}
 			if (mObject == null)
 			{
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::GetMBRVersion - ENTER"))
 			{
@@ -668,13 +665,13 @@ namespace TdmProxy
 			}
 			if (mObject == null)
 			{
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::GetRecoveryName - ENTER"))
 			{
 				if (admin == null)
 				{
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS)
@@ -703,13 +700,13 @@ namespace TdmProxy
 			}
 			if (mObject == null)
 			{
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::GetRecoveryPassword - ENTER"))
 			{
 				if (admin == null)
 				{
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS)
@@ -757,12 +754,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::DisableSecurity - ENTER"))
 			{
 				if (admin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS) {
@@ -786,12 +783,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::Erase - ENTER"))
 			{
 				if (admin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS) {
@@ -810,12 +807,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::AddUser - ENTER"))
 			{
 				if (admin == null || newUser == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 
 				// PasswordExpires is saved before makeSidValid and restored after, so resolving
@@ -854,12 +851,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::DeleteUser - ENTER"))
 			{
 				if (admin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS) {
@@ -886,12 +883,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::ChangePassword - ENTER"))
 			{
 				if (admin == null || user == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS) {
@@ -916,12 +913,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::ChangeAdminAccount - ENTER"))
 			{
 				if (admin == null || newAdmin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = admin.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS) {
@@ -946,12 +943,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::ValidateUser - ENTER"))
 			{
 				if (user == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = user.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS) {
@@ -971,12 +968,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::Unlock - ENTER"))
 			{
 				if (user == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
                 DriveReturnCode hret = user.makeSidValid(this);
                 if (hret != DriveReturnCode.SUCCESS)
@@ -997,12 +994,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::Unlock - ENTER"))
 			{
 				if (user == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				DriveReturnCode hret = user.makeSidValid(this);
 				if (hret != DriveReturnCode.SUCCESS) {
@@ -1028,7 +1025,7 @@ namespace TdmProxy
 			}
 			users = new UserAccount[0];
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::GetUsers - ENTER"))
 			{
@@ -1138,7 +1135,7 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				error_code = 1335u;
+				error_code = (uint)DriveReturnCode.DriveNotFound;
                 return PrebootState.UNKNOWN_STATE;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::PrebootPending - ENTER"))
@@ -1151,7 +1148,7 @@ namespace TdmProxy
 				if (error_code == DRIVE_MANAGER_RETURN_CODE.SUCCESS) {
 					// Any attribute other than 1 maps to state 0; failure leaves UNKNOWN_STATE
 					// with the code in error_code.
-					state = (PrebootState)((uint)outParams["attribute"] == 1 ? 1 : 0);
+					state = (uint)outParams["attribute"] == 1 ? PrebootState.UPDATE_PENDING : PrebootState.NO_UPDATE;
 				}
 				return state;
 			}
@@ -1165,12 +1162,12 @@ namespace TdmProxy
 				refresh();
 			}
 			if (mObject == null) {
-				return 1335u;
+				return (uint)DriveReturnCode.DriveNotFound;
 			}
 			using (new TdmUtilC.WaveTrace("TDMPROXY::TDrive::UpdateMBR - ENTER"))
 			{
 				if (admin == null) {
-					return 1346u;
+					return (uint)DriveReturnCode.UserNotFound;
 				}
 				ManagementBaseObject inParams = mObject.GetMethodParameters("UpdateMBR");
 				inParams["admin"] = admin.getWin32UserAccount();
@@ -1192,13 +1189,13 @@ namespace TdmProxy
 				{
 					if (enable)
 					{
-						RegKey key1 = RegKey.OpenRegKey(RegKey.RootType.ClassesRoot, "CLSID\\{5E656A7A-6072-4b09-9417-A278BD2C1432}\\InProcServer32", false);
-						if (key1 == null)
+						RegKey serverKey = RegKey.OpenRegKey(RegKey.RootType.ClassesRoot, "CLSID\\{5E656A7A-6072-4b09-9417-A278BD2C1432}\\InProcServer32", false);
+						if (serverKey == null)
 							return;
 						// The reminder path is the directory of the registered in-process server
 						// plus TdmPbUpdate.exe; if that class id is not registered, nothing is
 						// written. Every error is swallowed.
-						string uiDll = Path.GetDirectoryName(key1.GetValue((string)null).ToString());
+						string uiDll = Path.GetDirectoryName(serverKey.GetValue((string)null).ToString());
 						uiDll += Path.DirectorySeparatorChar + "TdmPbUpdate.exe";
 						key.SetValue("PrebootUpdateReminder", uiDll);
 					}

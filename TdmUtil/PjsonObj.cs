@@ -31,8 +31,8 @@ namespace TdmUtil
             return this.keyList.Count;
         }
 
-        public PjsonObj(PjsonService head)
-            : base(head)
+        public PjsonObj(PjsonService service)
+            : base(service)
         {
         }
 
@@ -114,7 +114,7 @@ namespace TdmUtil
             }
             else if (val is PjsonImmutable)
             {
-                PutIntern(key, (PjsonImmutable)val);
+                PutIntern(key, val);
             }
             else if (val is PjsonObj)
             {
