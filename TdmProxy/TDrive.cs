@@ -44,7 +44,7 @@ namespace TdmProxy
 				}
 			}
 
-			ManagementObjectCollection mObjCollection = GetFdeMagagmentObjectCollection("SELECT * FROM Wave_FdeDiskDrive", timeoutsec);
+			ManagementObjectCollection mObjCollection = GetFdeManagementObjectCollection("SELECT * FROM Wave_FdeDiskDrive", timeoutsec);
             // An empty result is not cached, so the next call queries the service again.
             if (mObjCollection == null || mObjCollection.Count == 0)
             {
@@ -102,7 +102,7 @@ namespace TdmProxy
 			mOptions = CreateLocalContextOption();
 		}
 
-		private static ManagementObjectCollection GetFdeMagagmentObjectCollection(string sqlQuery, int timeoutsec)
+		private static ManagementObjectCollection GetFdeManagementObjectCollection(string sqlQuery, int timeoutsec)
 		{
 			ManagementPath path = new ManagementPath();
 			path.NamespacePath = wmiNamespace;
@@ -1104,7 +1104,7 @@ namespace TdmProxy
 					// literal early.
 					String resolvedId = physicalDisk.Replace("\\", "\\\\").Replace("\"", "\\\"");
 					String queryString = "SELECT * FROM Wave_FDEDiskDrive where DeviceId=\"" + resolvedId + "\"";
-					ManagementObjectCollection mObjCollection = GetFdeMagagmentObjectCollection(queryString, timeoutsec);
+					ManagementObjectCollection mObjCollection = GetFdeManagementObjectCollection(queryString, timeoutsec);
 					if (mObjCollection == null || mObjCollection.Count == 0) {
 						break;
 					}
